@@ -1,0 +1,14 @@
+using Dalvinia.Data;
+
+namespace Dalvinia
+{
+	/// <summary>
+	/// Despite the interface-style name, this is a concrete class with only an empty constructor.
+	/// </summary>
+	public class IDalviniaService
+	{
+		public IDalviniaService()
+		{
+		}
+	}
+}

@@ -1,0 +1,241 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using Dalvinia.Utils;
+using System.Net.Http;
+
+namespace Dalvinia.Service
+{
+    /// <summary>
+    /// Only the method name string is stored, so a binary-serialized request carries a plain string
+    /// and a fresh HttpMethod is rebuilt from it on each read.
+    /// </summary>
+    [Serializable]
+	public class RequestMethod
+	{
+		public String Method { get; set; }
+
+		public HttpMethod HttpMethod
+		{
+			get { return new HttpMethod(Method); }
+			set { Method = value.Method; }
+		}
+
+		public override string ToString()
+		{
+			return Method;
+		}
+    }
+
+    /// <summary>
+    /// Keeps pending service calls in order, sends them from the front and saves what is left to a
+    /// temp file when the app is suspended.
+    /// </summary>
+    public class RequestPool
+    {
+        List<ServiceRequest> _requestPool;
+		object _poolLocker = new object();
+
+		public RequestPool()
+        {
+			lock (_poolLocker)
+			{
+				// Reloads requests saved at the last suspension; the file is deleted once it has
+				// been read.
+				_requestPool = Deserialize(FileName);
+			}
+
+			Dalvinia.ApplicationSuspended += () =>
+			{
+				lock (_poolLocker)
+				{
+					Serialize(_requestPool, FileName);
+				}
+			};
+
+			// Starts sending anything that was reloaded.
+			Next();
+        }
+
+        public void Queue(ServiceRequest request)
+        {
+			lock (_poolLocker)
+			{
+				_requestPool.Add(request);
+			}
+
+			Next();
+        }
+
+		/// <summary>
+		/// Does not call Next, so sending stops here until Queue is called or a new pool starts.
+		/// </summary>
+		void Requeue(ServiceRequest request)
+		{
+			lock (_poolLocker)
+			{
+				_requestPool.Add(request);
+			}
+		}
+
+        ServiceRequest Dequeue()
+        {
+            try
+            {
+				lock (_poolLocker)
+				{
+					// Taken from the front, so requests go out in the order they were queued; null
+					// means the pool is empty.
+					if (_requestPool.Count > 0)
+					{
+						var request = _requestPool[0];
+						_requestPool.RemoveAt(0);
+						return request;
+					}
+					else
+					{
+						return null;
+					}
+				}
+            }
+            catch (Exception ex)
+            {
+				Xamarin.Insights.Report(ex);
+				Log.WriteLine(Log.Layer.SAL, "Failed to dequeue request: {0}", ex);
+                return null;
+            }
+        }
+
+		static string FileName
+		{
+			get
+			{
+				return Path.Combine(Path.GetTempPath(), "RequestPool");
+			}
+		}
+
+        void Next()
+        {
+			var request = Dequeue();
+
+			if (request != null)
+			{
+				Task.Run(() =>
+				{
+
+					try
+					{
+						Log.WriteLine(Log.Layer.SAL, "RequestPool: Attempting Request: {0} {1}", request.Method, request.Endpoint);
+						var response = DalviniaService.Send<object>(request.Method.HttpMethod, request.Endpoint, request.QueryStringParameters, request.RequestHeaders, request.Body, request.IgnoreAuthenticationToken);
+
+						// A request that reached the server but failed is dropped and not retried;
+						// only network failures go back into the pool.
+						if (response.Success == false)
+						{
+							if (response.Error.NetworkFailure)
+							{
+                                Log.WriteLine(Log.Layer.SAL, "RequestPool: Request failed due to a network error! Requeing...");
+								Requeue(request);
+							}
+							else
+							{
+								Log.WriteLine(Log.Layer.SAL, "RequestPool: Request went through, but failed with error: {0}", response.Error);
+								Next();
+							}
+						}
+						else
+						{
+							Log.WriteLine(Log.Layer.SAL, "RequestPool: Request Succeeded!");
+							Next();
+						}
+					}
+					catch (TaskCanceledException)
+					{
+						Requeue(request);
+						Log.WriteLine(Log.Layer.SAL, "RequestPool: The task was cancelled. Requeing the request...");
+					}
+					catch (Exception ex)
+					{
+						Requeue(request);
+						Xamarin.Insights.Report(ex);
+						Log.WriteLine(Log.Layer.SAL, "RequestPool: Failed to execute request: {0}", ex);
+					}
+				}).ContinueWith(task =>
+				{
+					var ex = task.Exception;
+					if (ex != null)
+					{
+                        Requeue(request);
+						Xamarin.Insights.Report(ex);
+						Log.WriteLine(Log.Layer.SAL, "RequestPool: Failed to execute request: {0}", ex);
+					}
+				});
+			}
+		}
+
+        static void Serialize(List<ServiceRequest> requestPool, String filePath)
+        {
+			// An empty pool removes the old file so stale requests are not reloaded next time.
+			if(requestPool.Count > 0)
+			{
+				try
+				{
+					IFormatter formatter = new BinaryFormatter();
+					using (Stream fileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write))
+					{
+						formatter.Serialize(fileStream, requestPool);
+					}
+					Log.WriteLine(Log.Layer.SAL, "RequestPool: Serialized to file: {0}", filePath);
+				}
+				catch (Exception ex)
+				{
+					Log.WriteLine(Log.Layer.SAL, Log.Type.Exceptions, "RequestPool: Error during serialization: {0}", ex);
+				}
+			}
+			else
+			{
+				if (File.Exists(filePath))
+				{
+					File.Delete(filePath);
+				}
+			}
+        }
+
+        static List<ServiceRequest> Deserialize(String filePath)
+        {
+            List<ServiceRequest> requests = null;
+
+			if(File.Exists(filePath))
+			{
+				try
+				{
+					IFormatter formatter = new BinaryFormatter();
+					using (Stream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
+					{
+						requests = (List<ServiceRequest>)formatter.Deserialize(fileStream);
+					}
+					// This only runs after a successful read, so a file that fails to load is
+					// kept.
+					File.Delete(filePath);
+					Log.WriteLine(Log.Layer.SAL, "RequestPool: Deserialized from file: {0}", filePath);
+				}
+				catch (Exception ex)
+				{
+					Log.WriteLine(Log.Layer.SAL, Log.Type.Exceptions, "RequestPool: Error during deserialization: {0}", ex);
+				}
+			}
+
+            // Callers always get a list, never null.
+            if(requests == null)
+            {
+                //We either had errors during de-serialization, or it the process didn't deserialize any requests.
+                requests = new List<ServiceRequest>();
+            }
+
+            return requests;
+        }
+    }
+}
