@@ -268,7 +268,7 @@ namespace Dalvinia
                 documentsDirectory,
                 "dalvinia",
                 "v6",
-                new PersistentStoreMigration("v1", "v2", provider =>
+                new[]{new PersistentStoreMigration("v1", "v2", provider =>
 {
 
                 }),
@@ -295,7 +295,7 @@ namespace Dalvinia
                 {
                     provider.AddProperty(typeof(Category), typeof(Category).GetManagedProperty("HasCachedScore"));
                     provider.AddProperty(typeof(Category), typeof(Category).GetManagedProperty("CachedScore"));
-                })
+                })}
             );
 
             ManagedObjectContext.DefaultContext = new ManagedObjectContext(store);
@@ -422,7 +422,7 @@ namespace Dalvinia
         /// </summary>
         public static Task<IResult<User>> Register(User user)
         {
-            return Task.Run(() =>
+            return Task.Run<IResult<User>>(() =>
             {
                 try
                 {
@@ -468,7 +468,7 @@ namespace Dalvinia
         /// </summary>
         public static Task<IResult<User>> Login(string email)
         {
-            return Task.Run(() =>
+            return Task.Run<IResult<User>>(() =>
             {
                 try
                 {
@@ -517,7 +517,7 @@ namespace Dalvinia
 
         public static Task<IResult<User>> UploadAvatar(string filepath, string contentType)
         {
-            return Task.Run(() =>
+            return Task.Run<IResult<User>>(() =>
             {
                 try
                 {
@@ -701,7 +701,7 @@ namespace Dalvinia
 
         public static Task<IResult<List<Qualification>>> GetLocalQualifications()
         {
-            return Task.Run(() =>
+            return Task.Run<IResult<List<Qualification>>>(() =>
             {
                 var qualifications = new List<Qualification>(ManagedObjectContext.DefaultContext.ExecuteRequest<Qualification>(new FetchRequest<Qualification>(ManagedObjectContext.DefaultContext)));
 
@@ -716,7 +716,7 @@ namespace Dalvinia
         /// </summary>
         public static Task<IResult<Qualification>> GetQualification(Qualification qualification)
         {
-            return Task.Run(() =>
+            return Task.Run<IResult<Qualification>>(() =>
             {
                 try
                 {
@@ -872,7 +872,7 @@ namespace Dalvinia
             {
                 return DebugTimer.Time(Log.Layer.BL, $"Downloading '{product.Title}'", () =>
                 {
-                    return Relentlessly(() =>
+                    return Relentlessly<IResult<Product>>(() =>
                     {
                         try
                         {
@@ -1071,7 +1071,7 @@ namespace Dalvinia
 
         public static Task<IResult<Advertisement>> GetAdvertisement(AdvertisementParameters parameters)
         {
-            return Task.Run(() =>
+            return Task.Run<IResult<Advertisement>>(() =>
             {
                 try
                 {

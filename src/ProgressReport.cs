@@ -11,5 +11,13 @@ namespace Dalvinia
 		public TopicScore WorstTopic { get; set; }
 		public float SkipRate { get; set; }
 		public float PercentageLearned { get; set; }
+
+		/// <summary>
+		/// The skip rate as a rounded whole percentage, e.g. 0.125 gives "13%".
+		/// </summary>
+		public string SkipRateText()
+		{
+			return ((int)((SkipRate * 100) + 0.5)).ToString() + "%";
+		}
 	}
 }

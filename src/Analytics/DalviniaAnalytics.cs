@@ -1,5 +1,4 @@
 using System;
-using Dalvinia.Net;
 using Dalvinia.Service;
 using Dalvinia.Utils;
 using System.Collections.Generic;

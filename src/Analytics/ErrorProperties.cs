@@ -1,5 +1,4 @@
 using System;
-using Dalvinia.Net;
 using System.Collections.Generic;
 
 namespace Dalvinia.Analytics

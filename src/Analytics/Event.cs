@@ -146,6 +146,7 @@ namespace Dalvinia.Analytics
 	/// Base for events about a single product; Label dereferences Product, so it needs a product
 	/// entry.
 	/// </summary>
+	[Serializable]
 	public abstract class ProductEvent : AnalyticsEvent, IProductEvent
 	{
 		public ProductEvent( string title, Product product )

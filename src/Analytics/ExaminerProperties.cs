@@ -1,5 +1,4 @@
 using System;
-using Dalvinia.Net;
 
 namespace Dalvinia.Analytics
 {

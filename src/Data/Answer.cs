@@ -100,7 +100,7 @@ namespace Dalvinia.Data
         /// Inverse of Question.Answers. It has no JsonProperty, so the link is not written to or
         /// read from this object's JSON.
         /// </summary>
-        [ManagedRelationship( Attributes.Question, typeof( Dalvinia.Data.Question ), RelationshipType.ToOne, "Answers", DeleteRule.Nullify )]
+        [ManagedRelationship( Attributes.Question, typeof( global::Dalvinia.Data.Question ), RelationshipType.ToOne, "Answers", DeleteRule.Nullify )]
 
         public Question Question
         {
@@ -112,7 +112,7 @@ namespace Dalvinia.Data
         /// Cascade: deleting an answer also deletes every QuestionAttempt that selected it, through
         /// the SelectedAnswer inverse.
         /// </summary>
-        [ManagedRelationship( Attributes.SelectedInAttempts, typeof( Dalvinia.Data.QuestionAttempt ), RelationshipType.ToMany, "SelectedAnswer", DeleteRule.Cascade )]
+        [ManagedRelationship( Attributes.SelectedInAttempts, typeof( global::Dalvinia.Data.QuestionAttempt ), RelationshipType.ToMany, "SelectedAnswer", DeleteRule.Cascade )]
 
         public ManagedCollection<QuestionAttempt> SelectedInAttempts
         {

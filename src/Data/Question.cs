@@ -209,7 +209,7 @@ namespace Dalvinia.Data
         #region Relationships
 
 		[JsonProperty("categories")]
-		[ManagedRelationship( Attributes.Categories, typeof( Dalvinia.Data.Category ), RelationshipType.ToMany, "Questions", DeleteRule.Nullify )]
+		[ManagedRelationship( Attributes.Categories, typeof( global::Dalvinia.Data.Category ), RelationshipType.ToMany, "Questions", DeleteRule.Nullify )]
 
 		public ManagedCollection<Category> Categories
 		{
@@ -221,7 +221,7 @@ namespace Dalvinia.Data
         /// side.
         /// </summary>
         [JsonProperty("answers")]
-        [ManagedRelationship( Attributes.Answers, typeof( Dalvinia.Data.Answer ), RelationshipType.ToMany, "Question", DeleteRule.Cascade )]
+        [ManagedRelationship( Attributes.Answers, typeof( global::Dalvinia.Data.Answer ), RelationshipType.ToMany, "Question", DeleteRule.Cascade )]
 
         public ManagedCollection<Answer> Answers
         {
@@ -232,7 +232,7 @@ namespace Dalvinia.Data
         /// Cascade: deleting a question also deletes the assets linked to it.
         /// </summary>
         [JsonProperty("assets")]
-        [ManagedRelationship( Attributes.Assets, typeof( Dalvinia.Data.Asset ), RelationshipType.ToMany, "Questions", DeleteRule.Cascade )]
+        [ManagedRelationship( Attributes.Assets, typeof( global::Dalvinia.Data.Asset ), RelationshipType.ToMany, "Questions", DeleteRule.Cascade )]
 
         public ManagedCollection<Asset> Assets
         {
@@ -269,7 +269,7 @@ namespace Dalvinia.Data
 			}
 		}
 
-        [ManagedRelationship( Attributes.Product, typeof( Dalvinia.Data.Product ), RelationshipType.ToOne, "Questions", DeleteRule.Nullify )]
+        [ManagedRelationship( Attributes.Product, typeof( global::Dalvinia.Data.Product ), RelationshipType.ToOne, "Questions", DeleteRule.Nullify )]
 
         public Product Product
         {
@@ -279,7 +279,7 @@ namespace Dalvinia.Data
 
         /// Question has many Attempt relationships.<br />
         /// Those relationships are now all many to one relationships
-        [ManagedRelationship( Attributes.Attempts, typeof( Dalvinia.Data.QuestionAttempt ), RelationshipType.ToMany, "Question", DeleteRule.Cascade )]
+        [ManagedRelationship( Attributes.Attempts, typeof( global::Dalvinia.Data.QuestionAttempt ), RelationshipType.ToMany, "Question", DeleteRule.Cascade )]
 
         public ManagedCollection<QuestionAttempt> Attempts
         {
@@ -288,7 +288,7 @@ namespace Dalvinia.Data
             get { return GetValue<ManagedCollection<QuestionAttempt>>( Attributes.Attempts ); }
         }
 
-        [ManagedRelationship( Attributes.Score, typeof( Dalvinia.Data.QuestionScore ), RelationshipType.ToOne, "Question", DeleteRule.Nullify )]
+        [ManagedRelationship( Attributes.Score, typeof( global::Dalvinia.Data.QuestionScore ), RelationshipType.ToOne, "Question", DeleteRule.Nullify )]
 
         public QuestionScore Score
         {
@@ -351,6 +351,41 @@ namespace Dalvinia.Data
                     return false;
                 }
             }
+        }
+
+        public string GetThumbnailPath(Product product)
+        {
+            return GetAssetFilePath(product, QuestionThumbnail);
+        }
+
+        public string GetPassagePath(Product product)
+        {
+            return GetAssetFilePath(product, IntroTextFile);
+        }
+
+        public string GetExplanationThumbnailPath(Product product)
+        {
+            return GetAssetFilePath(product, ExplanationThumbnail);
+        }
+
+        /// <summary>
+        /// Looks for the named file in the extracted archives of the pack; null when there is none.
+        /// </summary>
+        string GetAssetFilePath(Product product, string fileName)
+        {
+            if (product == null || string.IsNullOrEmpty(fileName))
+                return null;
+
+            foreach (Asset asset in product.Assets)
+            {
+                if (asset.NeedsUnzipping)
+                {
+                    string path = System.IO.Path.Combine(asset.LocalFilePath, fileName);
+                    if (System.IO.File.Exists(path))
+                        return path;
+                }
+            }
+            return null;
         }
     }
 }

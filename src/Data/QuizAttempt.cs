@@ -89,7 +89,7 @@ namespace Dalvinia.Data
 		/// quiz, and the UserQuiz itself remains.
 		/// </summary>
 		[JsonProperty("quiz")]
-        [ManagedRelationship( Attributes.Quiz, typeof( Dalvinia.Data.UserQuiz ), RelationshipType.ToOne, "QuizAttempts", DeleteRule.Nullify )]
+        [ManagedRelationship( Attributes.Quiz, typeof( global::Dalvinia.Data.UserQuiz ), RelationshipType.ToOne, "QuizAttempts", DeleteRule.Nullify )]
 
         public UserQuiz Quiz
         {

@@ -4,8 +4,6 @@ using Android.Support.V4.Widget;
 using Android.Views;
 using Dalvinia.Analytics;
 using Dalvinia.Data;
-using Dalvinia.Networking;
-using Dalvinia.Networking.Messages;
 using System;
 using Android.Content;
 using System.Timers;
@@ -43,7 +41,7 @@ namespace Dalvinia.Droid
       trans.AddToBackStack("fragment_" + index);
     }
 
-    public static string GetAppVersionName(Android.Content.Context context)
+    public static string GetAppVersionName(this Android.Content.Context context)
     {
       try
       {
@@ -59,7 +57,7 @@ namespace Dalvinia.Droid
       return null;
     }
 
-    public static int GetAppBuildNumber(Android.Content.Context context)
+    public static int GetAppBuildNumber(this Android.Content.Context context)
     {
       try
       {

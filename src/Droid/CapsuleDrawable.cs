@@ -15,7 +15,7 @@ namespace Dalvinia.Droid
 		private Color mBorderColor;
 		private int mBorderSize;
 
-		public CapsuleDrawable(Color fillColor, Color borderColor, int borderSize)
+		public CapsuleDrawable(Color fillColor, Color borderColor, int borderSize = 0)
 		{
 			mFillColor = fillColor;
 			mBorderColor = borderColor;

@@ -63,7 +63,7 @@ namespace Dalvinia.Droid
 
 		private void InitBL(string appVersion, string appBuild)
 		{
-			string documents = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+			string documents = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
 			string library = Path.GetFullPath(Path.Combine(documents, "..", "Library"));
 			Directory.CreateDirectory(library);
 

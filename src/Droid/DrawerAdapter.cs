@@ -7,6 +7,16 @@ using Android.Widget;
 namespace Dalvinia.Droid
 {
     /// <summary>
+    /// Receives the id of the drawer item that was tapped.
+    /// </summary>
+    public delegate void ItemClickDelegate (long itemId);
+
+    public enum DrawerItemIds
+    {
+        HOME, SETTINGS, INFO
+    }
+
+    /// <summary>
     /// Drawer adapter.
     /// </summary>
     public class DrawerAdapter : BaseAdapter

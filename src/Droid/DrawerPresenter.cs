@@ -3,9 +3,6 @@ using Android.Support.V4.Widget;
 using Android.Views;
 using Android.Widget;
 using Dalvinia.Analytics;
-using Dalvinia.Data.Network;
-using Dalvinia.Net;
-using Dalvinia.Net.Ui;
 
 namespace Dalvinia.Droid
 {

@@ -7,7 +7,6 @@ using Android.Widget;
 using Android.Content;
 using Android.Webkit;
 
-using Dalvinia.Networking.Messages;
 using Dalvinia.Data;
 
 namespace Dalvinia.Droid

@@ -1,7 +1,6 @@
 using Android.Content;
 using Android.Security;
 using Android.Util;
-using Dalvinia.Controls;
 using System;
 
 using Java.Math;
@@ -11,7 +10,6 @@ using Javax.Security.Auth.X500;
 using Java.Security;
 using Java.Security.Cert;
 using Java.Security.Spec;
-using Java.Text;
 using Java.Util;
 
 using System.Text;

@@ -4,7 +4,6 @@ using Android.Content;
 using Android.Locations;
 using Android.OS;
 using Android.Net;
-using Networking;
 using Dalvinia.Data;
 using Android.Provider;
 

@@ -194,6 +194,8 @@ namespace Dalvinia.Droid
 			var migrator = new UserDataMigrator(mActivity);
 			migrator.MigrationStrated = OnMigrationStarted;
 			migrator.MigrationFinished = OnMigrationFinished;
+			migrator.MigrationLoginStarted = OnMigrationLoginStarted;
+			migrator.MigrationLoginFinished = OnMigrationLoginFinished;
 			return migrator.StartMigration();
 		}
 

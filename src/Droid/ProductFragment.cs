@@ -1,14 +1,11 @@
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
-using Dalvinia.Droid.HelpMe;
-using Dalvinia.Droid.RemoteImageView;
-using Dalvinia.Helper;
 
 
 namespace Dalvinia.Droid
 {
-    using Dalvinia.Data;
+    using global::Dalvinia.Data;
     public class ProductFragment : FragmentBase
     {
         private ProductPresenter mPresenter;

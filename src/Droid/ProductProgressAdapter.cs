@@ -9,7 +9,6 @@ using Dalvinia.Data.Access;
 using Square.Picasso;
 using Java.Lang;
 using Android.Graphics.Drawables;
-using Dalvinia.Log;
 
 namespace Dalvinia.Droid
 {

@@ -7,7 +7,6 @@ using Android.Graphics.Drawables;
 using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
-using Java.Lang.Reflect;
 using Dalvinia.Data;
 using Android.Support.V4.View;
 

@@ -2,7 +2,6 @@ using Android.OS;
 using Android.Views;
 using Dalvinia.Data;
 using Dalvinia.Data.Access;
-using Dalvinia.Log;
 using Java.Util;
 
 namespace Dalvinia.Droid

@@ -15,12 +15,8 @@ using Android.Views;
 using Android.Widget;
 using Dalvinia.Data;
 using Dalvinia.Data.Access;
-using Dalvinia.Log;
-using Dalvinia.Net;
 using Java.IO;
 using Java.Lang;
-using Android.Graphics.Drawables.Shapes;
-using Android.Accounts;
 
 namespace Dalvinia.Droid
 {

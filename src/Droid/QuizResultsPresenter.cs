@@ -39,7 +39,7 @@ namespace Dalvinia.Droid
 
         public void Attach(View rootView)
         {
-			Dalvinia.Analytics.DalviniaAnalytics.Track(new Dalvinia.Analytics.QuizResultsScreenEvent(mQuiz.QuestionPack));
+			global::Dalvinia.Analytics.DalviniaAnalytics.Track(new global::Dalvinia.Analytics.QuizResultsScreenEvent(mQuiz.QuestionPack));
 			mListView = rootView.FindViewById<ListView>(Resource.Id.list_view);
 			// Dispatches on the adapter's item id, not the position, so rows can be added or
 			// dropped without changing this handler.
@@ -98,7 +98,7 @@ namespace Dalvinia.Droid
             mFragment.Activity.StartActivity(Intent.CreateChooser(sendIntent, shareMessage));
             // The score is sent as a whole percentage, truncated the same way as on screen, for
             // example 0.876 becomes 87.
-            Dalvinia.Analytics.DalviniaAnalytics.Track(new Dalvinia.Analytics.SharedResultsEvent((int)(mQuiz.Score * 100), "Unavailable on Android", mQuiz.QuestionPack));
+            global::Dalvinia.Analytics.DalviniaAnalytics.Track(new global::Dalvinia.Analytics.SharedResultsEvent((int)(mQuiz.Score * 100), "Unavailable on Android", mQuiz.QuestionPack));
         }
 
         private string GetShareMessage()

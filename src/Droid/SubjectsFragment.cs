@@ -4,7 +4,7 @@ using Android.Views;
 
 namespace Dalvinia.Droid
 {
-    using Dalvinia.Data;
+    using global::Dalvinia.Data;
     public class SubjectsFragment : FragmentBase
     {
         private SubjectsPresenter mPresenter;

@@ -6,7 +6,6 @@ using Android.Widget;
 using Dalvinia.Data;
 using Java.Security;
 using Java.Security.Spec;
-using SQLite.Net.Attributes;
 using Object = Java.Lang.Object;
 
 namespace Dalvinia.Droid

@@ -78,6 +78,10 @@ namespace Dalvinia.Service
         {
             get
             {
+                // DALVINIA_API_URL (ending in "/") points the app at another server, e.g. stubs/Server.
+                string url = System.Environment.GetEnvironmentVariable("DALVINIA_API_URL");
+                if (!string.IsNullOrEmpty(url))
+                    return url;
                 if (CurrentEnvironment == DalviniaService.Environment.Staging)
                     return "https://staging.revision-api.example/api/v4/";
                 return "https://api.revision-api.example/api/v4/";

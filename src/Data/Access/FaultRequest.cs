@@ -1,7 +1,7 @@
 namespace Dalvinia.Data.Access
 {
 	using System.Collections.Generic;
-	using Dalvinia.Data.Store;
+	using global::Dalvinia.Data.Store;
 	
 	public class FaultRequest<T> : StoreRequest<T> where T : IManagedObject
 	{

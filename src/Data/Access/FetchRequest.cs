@@ -1,6 +1,6 @@
 namespace Dalvinia.Data.Access
 {
-	using Dalvinia.Data.Store;
+	using global::Dalvinia.Data.Store;
 
 	public class FetchRequest<T> : StoreRequest<T> where T : IManagedObject
 	{

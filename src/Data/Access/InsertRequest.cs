@@ -1,6 +1,6 @@
 namespace Dalvinia.Data.Access
 {
-	using Dalvinia.Data.Store;
+	using global::Dalvinia.Data.Store;
 	using System.Collections.Generic;
 	
 	public class InsertRequest<T> : StoreRequest<T> where T : IManagedObject

@@ -1,7 +1,7 @@
 namespace Dalvinia.Data.Access
 {
 	using System;
-	using Dalvinia.Data.Store;
+	using global::Dalvinia.Data.Store;
 	
 	public class InvalidRelationshipTypeException : Exception
 	{

@@ -2,8 +2,8 @@ namespace Dalvinia.Data.Access
 {
 	using System;
 	using System.Collections.Generic;
-	using Dalvinia.Data.Store;
-	using Dalvinia.Utils;
+	using global::Dalvinia.Data.Store;
+	using global::Dalvinia.Utils;
 	using System.Threading.Tasks;
 	using System.Linq;
 
@@ -78,7 +78,7 @@ namespace Dalvinia.Data.Access
 					}
 					// Every fetch appends its results to the loaded set without checking for
 					// duplicates, so fetching the same record twice lists it twice.
-					AddManagedObjects(typeof(T), result);
+					AddManagedObjects(typeof(T), result.Cast<IManagedObject>());
 					return result;
 				} catch (Exception ex) {
 					Log.WriteLine(Log.Layer.DAL, "Failed to execute request: {0}", ex);

@@ -3,7 +3,7 @@ namespace Dalvinia.Data.Access
 	using System;
 	using System.Reflection;
 	using System.Collections.Generic;
-	using Dalvinia.Data.Store;
+	using global::Dalvinia.Data.Store;
 
 	static class TypeExtensions
 	{		
@@ -11,7 +11,7 @@ namespace Dalvinia.Data.Access
 		/// Finds the first public property whose attribute of type T has the given name and caches
 		/// it per type and name. Misses are not cached, so each miss scans the properties again.
 		/// </summary>
-		public static T GetEntityAttribute<T>(this Type type, string attributeName) where T : Dalvinia.Data.Store.ManagedAttribute
+		public static T GetEntityAttribute<T>(this Type type, string attributeName) where T : global::Dalvinia.Data.Store.ManagedAttribute
 		{
 			if (_cachedAttributes.ContainsKey(type)) {
 				if (_cachedAttributes[type].ContainsKey(attributeName)) {

@@ -1,9 +1,26 @@
 using System;
 
-using Android.Database.Sqlite;
 
 namespace Dalvinia.Data.Store
 {
+    /// <summary>
+    /// Base of the store's error types, so one handler can catch every store failure.
+    /// </summary>
+    public class PersistentStoreException : Exception
+    {
+        public PersistentStoreException()
+        {
+        }
+
+        public PersistentStoreException(string message) : base(message)
+        {
+        }
+
+        public PersistentStoreException(string message, Exception innerException) : base(message, innerException)
+        {
+        }
+    }
+
     /// <summary>
     /// Raised when a model type lacks attribute T, or when T is present but a required member such
     /// as Name is empty.

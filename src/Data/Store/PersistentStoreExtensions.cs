@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 
-using Android.Database.Sqlite;
 
 namespace Dalvinia.Data.Store
 {

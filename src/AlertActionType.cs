@@ -1,0 +1,7 @@
+namespace Dalvinia
+{
+	public enum AlertActionType
+	{
+		Normal
+	}
+}

@@ -1,0 +1,8 @@
+namespace Dalvinia.Data.Store
+{
+	public enum CompoundPredicateOperator
+	{
+		And,
+		Or
+	}
+}

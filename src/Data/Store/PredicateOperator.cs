@@ -1,0 +1,10 @@
+namespace Dalvinia.Data.Store
+{
+	public enum PredicateOperator
+	{
+		Equal,
+		NotEqual,
+		GreaterThan,
+		LessThan
+	}
+}

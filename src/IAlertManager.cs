@@ -1,0 +1,6 @@
+namespace Dalvinia
+{
+	public interface IAlertManager
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace Dalvinia
+{
+	public interface IExaminer
+	{
+		string Id { get; }
+
+		string Name { get; }
+	}
+}

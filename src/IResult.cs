@@ -1,0 +1,11 @@
+namespace Dalvinia
+{
+	public interface IResult<T>
+	{
+		bool Success { get; }
+
+		T Result { get; }
+
+		IError Error { get; }
+	}
+}

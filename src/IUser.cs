@@ -1,0 +1,7 @@
+namespace Dalvinia
+{
+	public interface IUser
+	{
+		string Id { get; }
+	}
+}
