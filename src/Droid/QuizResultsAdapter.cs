@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Android.Widget;
 using Android.Content;
 using Android.Views;
+using Dalvinia.Data;
 using Dalvinia.Data.Store;
 
 namespace Dalvinia.Droid

@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 namespace Dalvinia.Utils
 {
 	/// <summary>
-	/// Tags (such as ETags) by key, kept in a file so they outlive the process.
+	/// Tags (such as ETags) by key, kept in a file beside the store so they outlive the process.
 	/// </summary>
 	public static class TagStore
 	{
@@ -14,7 +14,7 @@ namespace Dalvinia.Utils
 
 		static string FilePath
 		{
-			get { return Path.Combine(Path.GetTempPath(), "TagStore.json"); }
+			get { return Path.Combine(Dalvinia.DocumentsDirectory, "TagStore.json"); }
 		}
 
 		public static string Get(string key)

@@ -224,8 +224,9 @@ namespace Android.App
 		/// <summary>The root of what is on screen: the top dialog, else the current activity's content.</summary>
 		public static View Screen => (View)TopDialog?.Content ?? CurrentActivity?.Decor;
 
-		/// <summary>Views that are shown, in tree order: visible ones, only the current page of a ViewPager, and
-		/// only the open drawer of a DrawerLayout (its content while closed).</summary>
+		/// <summary>Views that are shown, in tree order: visible ones, only the current page of a ViewPager, only
+		/// the open drawer of a DrawerLayout (its content while closed), and in a FrameLayout only the last child
+		/// group with shown content and what lies over it (a page stacked over another covers it).</summary>
 		public static IEnumerable<View> VisibleViews(View root)
 		{
 			if (root == null || root.Visibility != ViewStates.Visible) yield break;
@@ -235,6 +236,13 @@ namespace Android.App
 			if (group is ViewPager pager) children = pager.CurrentPageView is View page ? new[] { page } : new View[0];
 			else if (group is DrawerLayout drawer) children = drawer.ShownChildren();
 			else children = Enumerable.Range(0, group.ChildCount).Select(group.GetChildAt).ToList();
+			if (group.GetType() == typeof(FrameLayout))
+			{
+				var list = children.ToList();
+				int top = list.FindLastIndex(c => c is ViewGroup g && g.Visibility == ViewStates.Visible
+					&& Enumerable.Range(0, g.ChildCount).Any(i => g.GetChildAt(i).Visibility == ViewStates.Visible));
+				children = top > 0 ? list.Skip(top) : list;
+			}
 			foreach (var child in children)
 				foreach (var v in VisibleViews(child))
 					yield return v;

@@ -24,7 +24,7 @@ namespace Android.Graphics
 
 	public partial class Shader : Java.Lang.Object
 	{
-		public enum TileMode { Clamp, Repeat, Mirror }
+		public enum TileMode { Clamp }
 	}
 
 	public partial class BitmapShader : Shader
@@ -38,8 +38,8 @@ namespace Android.Graphics
 
 	public partial class Paint : Java.Lang.Object
 	{
-		public enum Style { Fill, Stroke, FillAndStroke }
-		public enum Align { Left, Center, Right }
+		public enum Style { Fill, Stroke }
+		public enum Align { Left, Center }
 
 		public partial class FontMetricsInt : Java.Lang.Object
 		{
@@ -116,8 +116,8 @@ namespace Android.Graphics
 
 	public sealed partial class Bitmap : Java.Lang.Object
 	{
-		public enum CompressFormat { Jpeg, Png, Webp }
-		public enum Config { Alpha8, Rgb565, Argb4444, Argb8888 }
+		public enum CompressFormat { Png }
+		public enum Config { Argb8888 }
 
 		// The encoded image it was decoded from; written back by Compress.
 		private readonly byte[] source;

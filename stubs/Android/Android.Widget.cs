@@ -12,6 +12,7 @@ namespace Android.Widget
 	public partial class TextView : View
 	{
 		private string mText = "";
+		private Java.Lang.ICharSequence mFormatted;
 
 		public TextView(Context context) : base(context) { }
 		public TextView(Context context, IAttributeSet attrs) : base(context, attrs)
@@ -31,15 +32,17 @@ namespace Android.Widget
 			set
 			{
 				var old = mText;
+				mFormatted = null;
 				mText = value ?? "";
 				if (old != mText) TextChanged?.Invoke(this, new Android.Text.TextChangedEventArgs(mText, 0, old.Length, mText.Length));
 			}
 		}
 
+		/// <summary>The text as set, spans included.</summary>
 		public Java.Lang.ICharSequence TextFormatted
 		{
-			get => new Java.Lang.String(mText);
-			set => Text = value?.ToString();
+			get => mFormatted ?? new Java.Lang.String(mText);
+			set { Text = value?.ToString(); mFormatted = value; }
 		}
 
 		public string Hint { get; set; }

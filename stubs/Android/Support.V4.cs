@@ -450,7 +450,7 @@ namespace Android.Support.V4.App
 						f.HostActivity = mActivity;
 						f.Manager = this;
 						f.Parent = mParent;
-						f.OnAttach(mActivity);
+						f.OnAttach((Context)mActivity);
 						f.OnCreate(null);
 						f.State = 1;
 						f.ChildManagerOrNull?.DispatchState(1);

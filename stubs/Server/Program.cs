@@ -210,6 +210,10 @@ public static class DalviniaServer
             ? Results.Bytes(bytes, name.EndsWith(".zip") ? "application/zip" : "image/png")
             : Results.NotFound()));
 
+        // The app's remote settings; end of life is unset unless the server is started with
+        // --end_of_life_android "message" (or that environment variable).
+        app.MapGet("/environment", () => Json(new JsonObject { ["end_of_life_android"] = app.Configuration["end_of_life_android"] }));
+
         return app;
     }
 

@@ -110,6 +110,14 @@ namespace Dalvinia.Tests
 			return score != null ? score.Score : -1;
 		}
 
+		/// <summary>
+		/// Waits for the question scores, which Finish has updated in the background, to be stored.
+		/// </summary>
+		static bool ScoresBecome(string[] questionIds, params int[] sortedScores)
+		{
+			return SpinWait.SpinUntil(() => questionIds.Select(StoredScore).OrderBy(s => s).SequenceEqual(sortedScores), 5000);
+		}
+
 		[Fact]
 		public void FinishedQuizOverATopicIsScoredAndKept()
 		{
@@ -135,8 +143,8 @@ namespace Dalvinia.Tests
 			// Only the topic and its subtopic are asked; the right one scores 1, the others 0.
 			string[] asked = { "algebra0", "algebra1", "fractions0" };
 			string right = asked.Except(quiz.IncorrectAnswers.Keys.Select(q => q.Id)).Single();
-			Assert.True(SpinWait.SpinUntil(() => asked.All(id => StoredScore(id) >= 0), 5000));
-			Assert.All(asked, id => Assert.Equal(id == right ? 1 : 0, StoredScore(id)));
+			Assert.True(ScoresBecome(asked, 0, 0, 1));
+			Assert.Equal(1, StoredScore(right));
 
 			Restart();
 			Product stored = ManagedObjectContext.DefaultContext.FetchObjectWhere<Product>("Id", "p1");
@@ -158,9 +166,13 @@ namespace Dalvinia.Tests
 			var quiz = new Quiz(null, null, product, null, 3);
 			quiz.Start();
 			string first = quiz.CurrentQuestion.Id;
+			Thread.Sleep(100);
 			quiz.Pause();
+			Thread.Sleep(400);
 
+			// Only the time the question was on screen counts, not the time away.
 			quiz = ResumeAfterRestart();
+			Assert.InRange(quiz.TimeTaken.TotalSeconds, 0.1, 0.39);
 			Assert.Equal(0, quiz.CurrentQuestionIndex);
 			Assert.Equal(first, quiz.CurrentQuestion.Id);
 			Assert.False(quiz.HasAnsweredCurrentQuestion);
@@ -176,6 +188,7 @@ namespace Dalvinia.Tests
 			Assert.Equal(1, quiz.CurrentQuestionIndex);
 			Assert.Equal(second, quiz.CurrentQuestion.Id);
 			Take(quiz, false, null);
+			Assert.True(ScoresBecome(new[] { "algebra0", "algebra1", "algebra2" }, 0, 0, 1));
 
 			product = ManagedObjectContext.DefaultContext.FetchObjectWhere<Product>("Id", "p1");
 			Assert.Equal(1f / 3, quiz.Score);
@@ -191,13 +204,15 @@ namespace Dalvinia.Tests
 			ManagedObjectContext.DefaultContext.Save();
 
 			var results = new List<(Quiz.PerformanceType, int)>();
-			foreach (bool[] picks in new[] { new[] { true, false }, new[] { true, true }, new[] { false, false } })
+			var runs = new[] { (new bool?[] { true, false }, new[] { 0, 1 }), (new bool?[] { true, true }, new[] { 1, 2 }), (new bool?[] { false, false }, new[] { 0, 0 }) };
+			foreach ((bool?[] picks, int[] scores) in runs)
 			{
 				Quiz.DiscardQuizForProduct(product);
 				var quiz = new Quiz(null, null, product, null, 2);
 				quiz.Start();
-				Take(quiz, picks.Cast<bool?>().ToArray());
+				Take(quiz, picks);
 				results.Add((quiz.Performance, quiz.PerformancePercentage));
+				Assert.True(ScoresBecome(new[] { "algebra0", "algebra1" }, scores));
 			}
 
 			// 50% with nothing before; 100% against 50%; 0% against 75%.

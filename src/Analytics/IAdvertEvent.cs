@@ -1,0 +1,9 @@
+namespace Dalvinia.Analytics
+{
+    public interface IAdvertEvent
+    {
+        int AdvertID { get; }
+
+        string TargetURL { get; }
+    }
+}

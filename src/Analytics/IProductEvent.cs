@@ -1,0 +1,7 @@
+namespace Dalvinia.Analytics
+{
+    public interface IProductEvent
+    {
+        ProductProperties Product { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Dalvinia.Analytics
+{
+    public interface IQuizSettingsEvent
+    {
+        QuizSettingsProperties QuizSettings { get; }
+    }
+}

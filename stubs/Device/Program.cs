@@ -1,0 +1,155 @@
+// Stand-in for the device (the phone and its user): boots the app on the Android host stand-in, then takes one
+// command a line from stdin and prints the screen as text after each. Exit code 1 if the app threw.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Support.V7.Widget;
+using Android.Views;
+using Android.Widget;
+
+var screen = Console.Out;
+Console.SetOut(Console.Error);
+try
+{
+	var device = Device.Boot();
+	screen.Write(device.Output);
+	string line;
+	while (!device.Finished && (line = Console.ReadLine()) != null && line.Trim() != "quit")
+		screen.Write(device.Run(line));
+	return 0;
+}
+catch (Exception e)
+{
+	screen.Flush();
+	Console.Error.WriteLine("The app threw: " + e);
+	return 1;
+}
+
+/// <summary>The device's work, shared with the tests: boot the app, run a command, print the screen.</summary>
+public sealed class Device
+{
+	private int mIntents, mToasts;
+	private readonly Dictionary<List<string>, int> mRecorded = new Dictionary<List<string>, int>();
+
+	/// <summary>What boot showed: the launcher activity, then the screen once the start has settled.</summary>
+	public string Output { get; private set; }
+	public bool Finished => Host.Finished;
+
+	public static Device Boot()
+	{
+		Host.Reset();
+		Host.Prepare();
+		var device = new Device();
+		var boot = new StringBuilder();
+		// Runs first among the work the start queues, so it prints the launcher before it hands over.
+		new Handler(Looper.MainLooper).Post(() => boot.Append(device.Print()));
+		Host.Start(typeof(Dalvinia.Droid.Resource).Assembly);
+		Host.RunUntilIdle();
+		boot.Append(device.Print());
+		device.Output = boot.ToString();
+		return device;
+	}
+
+	/// <summary>Runs one command, pumps the UI thread until idle, and returns the screen (after a "! " line if the
+	/// command could not be done).</summary>
+	public string Run(string command)
+	{
+		var note = Do(command.Trim());
+		Host.RunUntilIdle();
+		return (note == null ? "" : "! " + note + "\n") + Print();
+	}
+
+	private string Do(string command)
+	{
+		var parts = command.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+		string verb = parts.Length > 0 ? parts[0] : "screen", arg = parts.Length > 1 ? parts[1].Trim() : "";
+		var args = arg.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+		switch (verb)
+		{
+			case "screen":
+				return null;
+			case "tap":
+				var view = Host.Find(arg);
+				return view == null ? "not on screen: " + arg : Host.Tap(view) ? null : "nothing took the tap";
+			case "item":
+				var list = FirstList();
+				return list == null ? "no list on screen" : int.TryParse(arg, out var n) && Host.TapItem(list, n) ? null : "row " + arg + " took no tap";
+			case "swipe":
+				if (args.Length == 0 || (args[0] != "left" && args[0] != "right")) return "swipe <left|right> [row]";
+				var target = args.Length > 1 && int.TryParse(args[1], out var row) ? Host.RowView(FirstList(), row) : Host.Screen;
+				return target == null ? "no row " + args[1] : Host.Swipe(target, args[0] == "left") ? null : "nothing took the swipe";
+			case "type":
+				if (args.Length == 0) return "type <id-name> <text>";
+				if (!(Host.Find(args[0]) is TextView field)) return "no text field " + args[0];
+				Host.Type(field, args.Length > 1 ? args[1] : "");
+				return null;
+			case "back":
+				Host.Back();
+				return null;
+			case "menu":
+				if (arg.Length == 0) return "menu: " + MenuText();
+				int id = arg == "home" ? Android.Resource.Id.Home : Host.IdOf(arg);
+				return Host.SelectMenuItem(id) ? null : "menu item not taken: " + arg + " (menu: " + MenuText() + ")";
+			case "dialog":
+				return Host.PressDialogButton(arg) ? null : "no dialog button " + arg;
+			case "wait":
+				return Host.RunUntil(() => Host.ScreenText().Contains(arg), 20000) ? null : "timed out waiting for " + arg;
+			default:
+				return "unknown command: " + verb;
+		}
+	}
+
+	private static View FirstList()
+	{
+		return Host.VisibleViews(Host.Screen).FirstOrDefault(v => v is AbsListView || v is RecyclerView);
+	}
+
+	private static string MenuText()
+	{
+		var menu = Host.OptionsMenu();
+		return string.Join(", ", Enumerable.Range(0, menu.Size()).Select(menu.GetItem).Where(i => i.IsVisible)
+			.Select(i => Host.IdName(i.ItemId) + " \"" + i.TitleFormatted + "\""));
+	}
+
+	/// <summary>The screen, then the intents that left the app, toasts and analytics recorded since the last print.</summary>
+	private string Print()
+	{
+		var sb = new StringBuilder(Host.ScreenText());
+		for (; mIntents < Host.SentIntents.Count; mIntents++) sb.Append("intent> ").AppendLine(IntentText(Host.SentIntents[mIntents]));
+		for (; mToasts < Host.Toasts.Count; mToasts++) sb.Append("toast> ").AppendLine(Host.Toasts[mToasts]);
+		Recorded(sb, "Localytics", Com.Localytics.Android.Localytics.Received);
+		Recorded(sb, "Adobe", Com.Adobe.Mobile.Analytics.Received);
+		Recorded(sb, "AppsFlyer", Com.Appsflyer.AppsFlyerLib.Instance.Received);
+		if (Host.Finished) sb.AppendLine("(the app has finished)");
+		return sb.ToString();
+	}
+
+	private void Recorded(StringBuilder sb, string sdk, List<string> record)
+	{
+		lock (record)
+		{
+			mRecorded.TryGetValue(record, out var seen);
+			for (; seen < record.Count; seen++) sb.Append("analytics> ").Append(sdk).Append(' ').AppendLine(record[seen]);
+			mRecorded[record] = seen;
+		}
+	}
+
+	private static string IntentText(Intent intent)
+	{
+		var sb = new StringBuilder(intent.Action ?? intent.Component?.ToString() ?? "intent");
+		if (intent.Data != null) sb.Append(' ').Append(intent.Data);
+		if (intent.Type != null) sb.Append(" type=").Append(intent.Type);
+		foreach (var extra in intent.Extras)
+			sb.Append(' ').Append(extra.Key).Append('=').Append(extra.Value switch
+			{
+				Intent inner => "(" + IntentText(inner) + ")",
+				string[] values => string.Join(",", values),
+				var value => Convert.ToString(value)
+			});
+		return sb.ToString();
+	}
+}
