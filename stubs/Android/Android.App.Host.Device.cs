@@ -75,8 +75,8 @@ namespace Android.App
 			switch (v)
 			{
 				case Android.Webkit.WebView web: line = "web: " + web.Url; break;
-				case AbsListView list: line = "list " + name + " (" + list.Count + " rows)"; break;
-				case RecyclerView recycler: line = "list " + name + " (" + (recycler.GetAdapter()?.ItemCount ?? 0) + " rows)"; break;
+				case AbsListView list: line = "list " + (name == null ? "" : name + " ") + "(" + list.Count + " rows)"; break;
+				case RecyclerView recycler: line = "list " + (name == null ? "" : name + " ") + "(" + (recycler.GetAdapter()?.ItemCount ?? 0) + " rows)"; break;
 				case ProgressBar bar: line = bar.Indeterminate || name == null ? "(busy)" : "(" + name + " " + bar.Progress + "/" + bar.Max + ")"; break;
 				case EditText field: line = name + ": \"" + Clip(field.Text) + "\"" + (field.Text.Length == 0 && field.Hint != null ? " (" + field.Hint + ")" : ""); break;
 				case CompoundButton check: line = (check.Checked ? "[x] " : "[ ] ") + Clip(check.Text); break;

@@ -113,6 +113,7 @@ namespace Android.App
 			Receivers.Clear();
 			Application = null;
 			sStarted = false;
+			Looper.MainLooper.Clear();
 			SharedPreferences.Reset();
 		}
 
@@ -301,8 +302,9 @@ namespace Android.App
 			return list is RecyclerView r ? r.GetRowView(position) : (list as AbsListView)?.GetRowView(position);
 		}
 
-		/// <summary>A horizontal swipe (left = finger moves left): a ViewPager in or above the view turns the page
-		/// (if it takes the touch); otherwise the touch events go to the nearest view above that takes them.</summary>
+		/// <summary>A horizontal swipe (left = finger moves left): a shown ViewPager in or above the view turns the
+		/// page (if it takes the touch); otherwise the touch events go to the nearest view from the first shown view
+		/// with a touch listener (or the view itself) up that takes them.</summary>
 		public static bool Swipe(View view, bool left)
 		{
 			long t = SystemClock.UptimeMillis;
@@ -319,7 +321,8 @@ namespace Android.App
 					return true;
 				}
 			}
-			for (View v = view; v != null; v = v.Parent as View)
+			var start = VisibleViews(view).FirstOrDefault(v => v.HasTouchListener) ?? view;
+			for (View v = start; v != null; v = v.Parent as View)
 			{
 				if (v.DispatchTouchEvent(down))
 				{
@@ -331,14 +334,7 @@ namespace Android.App
 			return false;
 		}
 
-		private static ViewPager FirstPager(View view)
-		{
-			if (view is ViewPager p) return p;
-			if (view is ViewGroup g)
-				for (int i = 0; i < g.ChildCount; i++)
-					if (FirstPager(g.GetChildAt(i)) is ViewPager found) return found;
-			return null;
-		}
+		private static ViewPager FirstPager(View view) { return VisibleViews(view).OfType<ViewPager>().FirstOrDefault(); }
 
 		/// <summary>Types text into a text field as the keyboard would.</summary>
 		public static void Type(TextView field, string text) { field.Text = text; }

@@ -49,6 +49,11 @@ namespace Android.OS
 			lock (mQueue) mQueue.RemoveAll(m => m.Owner == owner);
 		}
 
+		internal void Clear()
+		{
+			lock (mQueue) mQueue.Clear();
+		}
+
 		private Message TakeDue()
 		{
 			lock (mQueue)

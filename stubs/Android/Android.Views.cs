@@ -121,6 +121,7 @@ namespace Android.Views
 		}
 
 		public void SetOnTouchListener(IOnTouchListener listener) { mTouchListener = listener; }
+		internal bool HasTouchListener => mTouchListener != null;
 
 		/// <summary>Gives the event to the touch listener first, then to OnTouchEvent.</summary>
 		public virtual bool DispatchTouchEvent(MotionEvent e)

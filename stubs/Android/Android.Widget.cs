@@ -396,6 +396,9 @@ namespace Android.Widget
 			return -1;
 		}
 
+		/// <summary>A list takes the touches that reach it (it scrolls).</summary>
+		public override bool OnTouchEvent(MotionEvent e) { return true; }
+
 		/// <summary>Header view shown above a position; none by default.</summary>
 		internal virtual View HeaderFor(int position) { return null; }
 

@@ -198,7 +198,7 @@ namespace Android.Support.V4.App
 
 		public Fragment FindFragmentById(int id)
 		{
-			return mAdded.LastOrDefault(f => f.Id == id || f.ContainerId == id) ?? mActive.LastOrDefault(f => f.Id == id || f.ContainerId == id);
+			return mAdded.LastOrDefault(f => f.Id == id) ?? mActive.LastOrDefault(f => f.Id == id);
 		}
 
 		public Fragment FindFragmentByTag(string tag)
@@ -274,15 +274,13 @@ namespace Android.Support.V4.App
 				switch (op.Kind)
 				{
 					case FragmentTransaction.Op.Add:
-						f.ContainerId = op.ContainerId;
+						f.ContainerId = f.Id = op.ContainerId;
 						if (op.Tag != null) f.Tag = op.Tag;
-						if (f.Id == 0) f.Id = op.ContainerId;
 						AddFragment(f);
 						break;
 					case FragmentTransaction.Op.Replace:
-						f.ContainerId = op.ContainerId;
+						f.ContainerId = f.Id = op.ContainerId;
 						if (op.Tag != null) f.Tag = op.Tag;
-						if (f.Id == 0) f.Id = op.ContainerId;
 						op.Removed.Clear();
 						foreach (var old in mAdded.Where(o => o.ContainerId == op.ContainerId && o != f).ToList())
 						{

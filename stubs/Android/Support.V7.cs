@@ -155,6 +155,9 @@ namespace Android.Support.V7.Widget
 			Rebind(0, int.MaxValue);
 		}
 
+		/// <summary>A list takes the touches that reach it (it scrolls).</summary>
+		public override bool OnTouchEvent(MotionEvent e) { return true; }
+
 		public void ScrollToPosition(int position) { }
 		public void SmoothScrollToPosition(int position) { }
 

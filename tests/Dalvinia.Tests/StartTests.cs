@@ -1,0 +1,35 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Dalvinia.Tests
+{
+	/// <summary>
+	/// The app booted as stubs/Device boots it, against stubs/Server.
+	/// </summary>
+	[Collection("DefaultContext")]
+	public class StartTests : IClassFixture<ServerFixture>
+	{
+		public StartTests(ServerFixture fixture)
+		{
+		}
+
+		[Fact]
+		public void StartShowsTheServersQualifications()
+		{
+			var data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
+			var names = data["qualifications"].AsArray().Select(q => (string)q["name"]).ToList();
+
+			var device = Device.Boot();
+			var screen = device.Run("wait " + names.Last());
+
+			Assert.StartsWith("== SplashActivity", device.Output);
+			Assert.Contains("== MainActivity", screen);
+			foreach (var name in names)
+				Assert.Matches(@"\[\d+\] " + Regex.Escape(name), screen);
+		}
+	}
+}
