@@ -75,7 +75,12 @@ namespace Dalvinia.Data
 		public bool IsLearned
 		{
 			get { return GetValue<bool>(Attributes.IsLearned); }
-			set { SetValue(Attributes.IsLearned, value); }
+			set
+			{
+				SetValue(Attributes.IsLearned, value);
+				if (Product != null)
+					Product.InvalidateScore();
+			}
 		}
 
 		/// <summary>

@@ -281,8 +281,8 @@ namespace Dalvinia.Data
 		}
 
 		/// <summary>
-		/// The share of the pack's questions that are learnt, kept in CachedScore until
-		/// InvalidateScore.
+		/// The share of the pack's questions that are learnt, by their score or by a topic marked
+		/// learned, kept in CachedScore until InvalidateScore.
 		/// </summary>
 		public float PercentageLearned
 		{
@@ -293,7 +293,7 @@ namespace Dalvinia.Data
 					int learnt = 0;
 					foreach (Question question in Questions)
 					{
-						if (question.Learnt)
+						if (question.Learnt || IsInLearnedTopic(question.Category))
 							learnt++;
 					}
 
@@ -302,6 +302,14 @@ namespace Dalvinia.Data
 				}
 				return CachedScore;
 			}
+		}
+
+		static bool IsInLearnedTopic(Category category)
+		{
+			for (; category != null; category = category.Parent)
+				if (category.IsLearned)
+					return true;
+			return false;
 		}
 
 		/// <summary>

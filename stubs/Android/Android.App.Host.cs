@@ -279,10 +279,15 @@ namespace Android.App
 			return false;
 		}
 
-		/// <summary>Taps row n of a list (ListView and its kin) or of a RecyclerView.</summary>
+		/// <summary>Taps row n of a list (ListView and its kin: the row if it is clickable, else the list's item
+		/// click for enabled rows) or of a RecyclerView (the row's first shown clickable view).</summary>
 		public static bool TapItem(View list, int position)
 		{
-			if (list is RecyclerView recycler) return Tap(recycler.GetRowView(position));
+			if (list is RecyclerView recycler)
+			{
+				var item = recycler.GetRowView(position);
+				return item != null && Tap(VisibleViews(item).FirstOrDefault(v => v.Clickable || v.HasOnClickListeners) ?? item);
+			}
 			var abs = (AbsListView)list;
 			var adapter = abs.Adapter;
 			if (adapter == null || position < 0 || position >= adapter.Count) return false;

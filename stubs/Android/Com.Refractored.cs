@@ -76,7 +76,8 @@ namespace com.refractored.components.stickylistheaders
 			if (position > 0 && (long)idMethod.Invoke(adapter, new object[] { position - 1 }) == id) return null;
 			var header = (View)viewMethod.Invoke(adapter, new object[] { position, null, this });
 			if (header != null && !header.HasOnClickListeners)
-				header.Click += (s, e) => OnHeaderListClickListener?.GetType().GetMethod("OnHeaderClick")
+				header.Click += (s, e) => OnHeaderListClickListener?.GetType()
+					.GetMethod("OnHeaderClick", new[] { typeof(StickyListHeadersListView), typeof(View), typeof(int), typeof(long), typeof(bool) })
 					?.Invoke(OnHeaderListClickListener, new object[] { this, header, position, id, false });
 			return header;
 		}

@@ -325,6 +325,7 @@ namespace Android.Support.V4.App
 				mBackStack.RemoveAt(i);
 				Undo(t);
 			}
+			MoveAll();
 			return true;
 		}
 
@@ -349,7 +350,6 @@ namespace Android.Support.V4.App
 					case FragmentTransaction.Op.Show: SetHidden(f, true); break;
 				}
 			}
-			MoveAll();
 		}
 
 		private void MakeActive(Fragment f)
@@ -360,12 +360,13 @@ namespace Android.Support.V4.App
 			f.Parent = mParent;
 		}
 
+		/// <summary>Removed fragments move down at once; added ones move up with the rest when the transaction (or
+		/// the whole pop) is done, so a fragment passed over by a pop of several entries gets no view.</summary>
 		private void AddFragment(Fragment f)
 		{
 			MakeActive(f);
 			if (!f.Detached && !mAdded.Contains(f)) mAdded.Add(f);
 			f.Added = true;
-			MoveTo(f, Target(f));
 		}
 
 		private void RemoveFragment(Fragment f)
