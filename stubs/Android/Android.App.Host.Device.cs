@@ -35,24 +35,23 @@ namespace Android.App
 				if (v != root && InList(v, root)) continue;
 				var line = LineOf(v);
 				if (line != null) sb.Append(indent).AppendLine(line);
-				if (v is AbsListView list)
-				{
-					for (int i = 0; i < list.ChildCount; i++)
-					{
-						var child = list.GetChildAt(i);
-						int pos = list.GetPositionForView(child);
-						var row = RowText(child);
-						if (pos < 0) sb.Append(indent).Append("  -- ").AppendLine(row);
-						else sb.Append(indent).Append("  [").Append(pos).Append("] ").Append(row)
-							.AppendLine(list.Adapter.IsEnabled(pos) ? "" : " (disabled)");
-					}
-				}
-				else if (v is RecyclerView recycler)
-				{
-					int count = recycler.GetAdapter()?.ItemCount ?? 0;
-					for (int i = 0; i < count; i++)
-						sb.Append(indent).Append("  [").Append(i).Append("] ").AppendLine(RowText(recycler.GetRowView(i)));
-				}
+				Rows(v, sb, indent + "  ");
+			}
+		}
+
+		/// <summary>The rows of a list, each as one line, with the rows of lists inside a row below it.</summary>
+		private static void Rows(View v, StringBuilder sb, string indent)
+		{
+			if (!(v is AbsListView) && !(v is RecyclerView)) return;
+			var group = (ViewGroup)v;
+			for (int i = 0; i < group.ChildCount; i++)
+			{
+				var row = group.GetChildAt(i);
+				int pos = v is AbsListView list ? list.GetPositionForView(row) : i;
+				sb.Append(indent).Append(pos < 0 ? "-- " : "[" + pos + "] ").Append(RowText(row));
+				sb.AppendLine(pos >= 0 && v is AbsListView l && !l.Adapter.IsEnabled(pos) ? " (disabled)" : "");
+				foreach (var inner in VisibleViews(row).Where(c => c != row && !InList(c, row)))
+					Rows(inner, sb, indent + "  ");
 			}
 		}
 

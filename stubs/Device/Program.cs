@@ -2,6 +2,8 @@
 // command a line from stdin and prints the screen as text after each. Exit code 1 if the app threw.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Text;
 using Android.App;
@@ -16,10 +18,13 @@ Console.SetOut(Console.Error);
 try
 {
 	var device = Device.Boot();
-	screen.Write(device.Output);
+	screen.WriteLine(device.Output);
 	string line;
 	while (!device.Finished && (line = Console.ReadLine()) != null && line.Trim() != "quit")
-		screen.Write(device.Run(line));
+	{
+		screen.WriteLine(device.Run(line));
+		screen.Flush();
+	}
 	return 0;
 }
 catch (Exception e)
@@ -29,8 +34,8 @@ catch (Exception e)
 	return 1;
 }
 
-/// <summary>The device's work, shared with the tests: boot the app, run a command, print the screen.</summary>
-public sealed class Device
+/// <summary>The device's work: boot the app, run a command, print the screen. Each screen ends with a blank line.</summary>
+sealed class Device
 {
 	private int mIntents, mToasts;
 	private readonly Dictionary<List<string>, int> mRecorded = new Dictionary<List<string>, int>();
@@ -41,7 +46,9 @@ public sealed class Device
 
 	public static Device Boot()
 	{
-		Host.Reset();
+		// The app's own home, as Android gives each app its folder: Personal is $HOME/Documents.
+		Directory.CreateDirectory(Path.Combine(Host.DataDir, "Documents"));
+		System.Environment.SetEnvironmentVariable("HOME", Host.DataDir);
 		Host.Prepare();
 		var device = new Device();
 		var boot = new StringBuilder();
@@ -103,9 +110,11 @@ public sealed class Device
 		}
 	}
 
+	/// <summary>The list that takes taps: the first shown list with an enabled row, else the first shown list.</summary>
 	private static View FirstList()
 	{
-		return Host.VisibleViews(Host.Screen).FirstOrDefault(v => v is AbsListView || v is RecyclerView);
+		var lists = Host.VisibleViews(Host.Screen).Where(v => v is AbsListView || v is RecyclerView).ToList();
+		return lists.FirstOrDefault(v => !(v is AbsListView l) || Enumerable.Range(0, l.Count).Any(l.Adapter.IsEnabled)) ?? lists.FirstOrDefault();
 	}
 
 	private static string MenuText()
@@ -151,5 +160,55 @@ public sealed class Device
 				var value => Convert.ToString(value)
 			});
 		return sb.ToString();
+	}
+}
+
+/// <summary>For tests: the device program in a process of its own, so each start is a new app process, pointed at
+/// the server at apiUrl (DALVINIA_API_URL) and keeping the app's files in dataDir.</summary>
+public sealed class DeviceProcess : IDisposable
+{
+	private readonly Process mProcess;
+	private readonly StringBuilder mLog = new StringBuilder();
+
+	private DeviceProcess(string dataDir, string apiUrl)
+	{
+		var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+		start.ArgumentList.Add(typeof(DeviceProcess).Assembly.Location);
+		start.Environment["ANDROID_STANDIN_DATA"] = dataDir;
+		start.Environment["DALVINIA_API_URL"] = apiUrl;
+		mProcess = Process.Start(start);
+		mProcess.ErrorDataReceived += (s, e) => { lock (mLog) mLog.AppendLine(e.Data); };
+		mProcess.BeginErrorReadLine();
+		Output = ReadScreen();
+	}
+
+	/// <summary>What the start showed: the launcher, then the screen once the start has settled.</summary>
+	public string Output { get; }
+
+	public static DeviceProcess Start(string dataDir, string apiUrl) { return new DeviceProcess(dataDir, apiUrl); }
+
+	/// <summary>Runs one device command and returns the screen it printed.</summary>
+	public string Run(string command)
+	{
+		mProcess.StandardInput.WriteLine(command);
+		mProcess.StandardInput.Flush();
+		return ReadScreen();
+	}
+
+	private string ReadScreen()
+	{
+		var sb = new StringBuilder();
+		string line;
+		while ((line = mProcess.StandardOutput.ReadLine()) != null && line.Length > 0) sb.AppendLine(line);
+		if (line != null) return sb.ToString();
+		mProcess.WaitForExit();
+		lock (mLog) throw new InvalidOperationException("The device stopped (exit code " + mProcess.ExitCode + ")\n" + sb + mLog);
+	}
+
+	public void Dispose()
+	{
+		mProcess.StandardInput.Close();
+		if (!mProcess.WaitForExit(10000)) mProcess.Kill(true);
+		mProcess.Dispose();
 	}
 }

@@ -8,28 +8,30 @@ using Xunit;
 namespace Dalvinia.Tests
 {
 	/// <summary>
-	/// The app booted as stubs/Device boots it, against stubs/Server.
+	/// The app started by stubs/Device, as its start command starts it, against stubs/Server.
 	/// </summary>
 	[Collection("DefaultContext")]
-	public class StartTests : IClassFixture<ServerFixture>
+	public class StartTests
 	{
-		public StartTests(ServerFixture fixture)
-		{
-		}
-
 		[Fact]
 		public void StartShowsTheServersQualifications()
 		{
 			var data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
 			var names = data["qualifications"].AsArray().Select(q => (string)q["name"]).ToList();
+			var server = ServerFixture.Start("http://127.0.0.1:0");
+			string dataDir = Path.Combine(Path.GetTempPath(), "dalvinia-device-" + Guid.NewGuid().ToString("N"));
 
-			var device = Device.Boot();
-			var screen = device.Run("wait " + names.Last());
+			using (var device = DeviceProcess.Start(dataDir, server.Urls.First() + "/"))
+			{
+				var screen = device.Run("wait " + names.Last());
 
-			Assert.StartsWith("== SplashActivity", device.Output);
-			Assert.Contains("== MainActivity", screen);
-			foreach (var name in names)
-				Assert.Matches(@"\[\d+\] " + Regex.Escape(name), screen);
+				Assert.StartsWith("== SplashActivity", device.Output);
+				Assert.StartsWith("== MainActivity", screen);
+				foreach (var name in names)
+					Assert.Matches(@"\[\d+\] " + Regex.Escape(name), screen);
+			}
+			server.StopAsync().Wait();
+			Directory.Delete(dataDir, true);
 		}
 	}
 }
