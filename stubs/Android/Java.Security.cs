@@ -37,14 +37,7 @@ namespace Java.Security
 		private static Dictionary<string, byte[]> sKeys;
 		private static readonly object sLock = new object();
 
-		private static string Folder
-		{
-			get
-			{
-				var root = System.Environment.GetEnvironmentVariable("DALVINIA_DATA");
-				return Path.Combine(string.IsNullOrEmpty(root) ? Path.Combine(Path.GetTempPath(), "dalvinia") : root, "AndroidKeyStore");
-			}
-		}
+		private static string Folder => Android.App.Host.Dir("AndroidKeyStore");
 
 		private KeyStore() { }
 

@@ -49,6 +49,8 @@ sealed class Device
 		// The app's own home, as Android gives each app its folder: Personal is $HOME/Documents.
 		Directory.CreateDirectory(Path.Combine(Host.DataDir, "Documents"));
 		System.Environment.SetEnvironmentVariable("HOME", Host.DataDir);
+		// And its own cache folder, which the app reaches as the temp path.
+		System.Environment.SetEnvironmentVariable("TMPDIR", Host.Dir("cache"));
 		Host.Prepare();
 		var device = new Device();
 		var boot = new StringBuilder();

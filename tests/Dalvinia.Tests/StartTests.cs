@@ -18,10 +18,7 @@ namespace Dalvinia.Tests
 		{
 			var data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
 			var names = data["qualifications"].AsArray().Select(q => (string)q["name"]).ToList();
-			var server = ServerFixture.Start("http://127.0.0.1:0");
-			string dataDir = Path.Combine(Path.GetTempPath(), "dalvinia-device-" + Guid.NewGuid().ToString("N"));
-
-			using (var device = DeviceProcess.Start(dataDir, server.Urls.First() + "/"))
+			using (var device = new AppSession())
 			{
 				var screen = device.Run("wait " + names.Last());
 
@@ -30,8 +27,6 @@ namespace Dalvinia.Tests
 				foreach (var name in names)
 					Assert.Matches(@"\[\d+\] " + Regex.Escape(name), screen);
 			}
-			server.StopAsync().Wait();
-			Directory.Delete(dataDir, true);
 		}
 	}
 }

@@ -1,0 +1,44 @@
+using System;
+using System.IO;
+using System.Linq;
+using Microsoft.AspNetCore.Builder;
+
+namespace Dalvinia.Tests
+{
+	/// <summary>
+	/// The app as its start command runs it: a fresh stubs/Server and the device (stubs/Device) booting a fresh
+	/// install pointed at it. Run gives one device command and returns the screen it printed.
+	/// </summary>
+	public sealed class AppSession : IDisposable
+	{
+		public readonly WebApplication Server;
+		public readonly string DataDir = Path.Combine(Path.GetTempPath(), "dalvinia-device-" + Guid.NewGuid().ToString("N"));
+		public DeviceProcess Device { get; private set; }
+
+		public AppSession(params string[] serverArgs)
+		{
+			Server = DalviniaServer.Create(new[] { "--urls", "http://127.0.0.1:0" }.Concat(serverArgs).ToArray());
+			Server.StartAsync().Wait();
+			Device = DeviceProcess.Start(DataDir, Server.Urls.First() + "/");
+		}
+
+		public string Output => Device.Output;
+
+		public string Run(string command) { return Device.Run(command); }
+
+		/// <summary>Ends the app process and starts it again on the same files, as a user reopening it.</summary>
+		public string Restart()
+		{
+			Device.Dispose();
+			Device = DeviceProcess.Start(DataDir, Server.Urls.First() + "/");
+			return Device.Output;
+		}
+
+		public void Dispose()
+		{
+			Device.Dispose();
+			Server.StopAsync().Wait();
+			try { Directory.Delete(DataDir, true); } catch (IOException) { }
+		}
+	}
+}
