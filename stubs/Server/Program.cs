@@ -35,6 +35,12 @@ public static class DalviniaServer
         public HashSet<string> Qualifications = new();
     }
 
+    /// <summary>Whether a user's push token (what the server would notify through) is this one.</summary>
+    public static bool HoldsPushToken(string token)
+    {
+        lock (Lock) return Accounts.Any(a => a.PushToken == token);
+    }
+
     static DalviniaServer()
     {
         foreach (var product in Products.Values)
@@ -65,6 +71,9 @@ public static class DalviniaServer
         if (builder.Configuration["urls"] == null)
             builder.WebHost.UseUrls("http://127.0.0.1:5080");
         var app = builder.Build();
+        // --latency <ms>: every answer comes that much later, as over a slow network.
+        if (int.TryParse(app.Configuration["latency"], out var latency))
+            app.Use(async (c, next) => { await Task.Delay(latency); await next(); });
 
         app.MapPost("/users", async Task<IResult> (HttpContext c) => Locked(c, await Body(c, "user"), (me, user) =>
         {

@@ -223,6 +223,16 @@ namespace Dalvinia.Tests
 		}
 
 		[Fact]
+		public async Task PushTokenReachesTheServer()
+		{
+			await Dalvinia.GetCurrentUser();
+
+			await Dalvinia.UpdateUserPushNotificationToken("device-token-1");
+
+			Eventually(() => DalviniaServer.HoldsPushToken("device-token-1"));
+		}
+
+		[Fact]
 		public async Task GetAdvertisementChoosesTheMostSpecificAdvert()
 		{
 			Qualification gcse = await Qualification("GCSE");
