@@ -460,6 +460,8 @@ namespace Android.Support.V4.App
 						f.OnActivityCreated(null);
 						f.State = 2;
 						f.ChildManagerOrNull?.DispatchState(2);
+						if (f.View != null && f.SavedViewState != null) f.View.RestoreHierarchyState(f.SavedViewState);
+						f.SavedViewState = null;
 						break;
 					case 2:
 						f.OnStart();
@@ -488,6 +490,7 @@ namespace Android.Support.V4.App
 						f.State = 2;
 						break;
 					case 2:
+						if (f.View != null) f.SavedViewState = f.View.SaveHierarchyState();
 						f.ChildManagerOrNull?.DispatchState(1);
 						f.OnDestroyView();
 						if (f.View?.Parent is ViewGroup container) container.RemoveView(f.View);
