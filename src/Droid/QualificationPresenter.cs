@@ -39,6 +39,7 @@ namespace Dalvinia.Droid
 			mAttached = true;
 			mHandler = new Handler();
 			mHandler.Post(LoadQualifications);
+			Dalvinia.UserChanged = user => mHandler.Post(OnLoginStateChanged);
 		}
 
 		public void Detach()
@@ -86,8 +87,8 @@ namespace Dalvinia.Droid
 
 		private void OnLoginStateChanged()
 		{
-			if (mAttached && mListAdapter != null)
-				mListAdapter.Refresh();
+			if (mAttached)
+				LoadQualifications();
 		}
 	}
 }

@@ -13,6 +13,17 @@ using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
 
+// --stored-login <email> <password>: leaves the login an earlier version of the app kept (encrypted with the app's
+// key, in its preferences), as on a phone updated from it; then exits.
+if (args.Length == 3 && args[0] == "--stored-login")
+{
+	var context = new Application();
+	var keys = Dalvinia.Droid.KeyStoreManager.Create(context);
+	string email = null;
+	for (int i = 0; i < 600 && (email = keys.Encrypt(args[1])) == null; i++) System.Threading.Thread.Sleep(50);
+	Dalvinia.Droid.UserExtensions.StoreUserInfo(context, email, keys.Encrypt(args[2]));
+	return email == null ? 1 : 0;
+}
 var screen = Console.Out;
 Console.SetOut(Console.Error);
 try
@@ -37,7 +48,7 @@ catch (Exception e)
 /// <summary>The device's work: boot the app, run a command, print the screen. Each screen ends with a blank line.</summary>
 sealed class Device
 {
-	private int mIntents, mToasts;
+	private int mIntents, mToasts, mFeedback;
 	private readonly Dictionary<List<string>, int> mRecorded = new Dictionary<List<string>, int>();
 
 	/// <summary>What boot showed: the launcher activity, then the screen once the start has settled.</summary>
@@ -83,7 +94,7 @@ sealed class Device
 				return null;
 			case "tap":
 				var view = Host.Find(arg);
-				return view == null ? "not on screen: " + arg : Host.Tap(view) ? null : "nothing took the tap";
+				return view == null ? "not on screen: " + arg : Host.TapLink(view, arg) || Host.Tap(view) ? null : "nothing took the tap";
 			case "item":
 				var list = FirstList();
 				return list == null ? "no list on screen" : int.TryParse(arg, out var n) && Host.TapItem(list, n) ? null : "row " + arg + " took no tap";
@@ -126,12 +137,13 @@ sealed class Device
 			.Select(i => Host.IdName(i.ItemId) + " \"" + i.TitleFormatted + "\""));
 	}
 
-	/// <summary>The screen, then the intents that left the app, toasts and analytics recorded since the last print.</summary>
+	/// <summary>The screen, then the intents that left the app, toasts, feedback and analytics recorded since the last print.</summary>
 	private string Print()
 	{
 		var sb = new StringBuilder(Host.ScreenText());
 		for (; mIntents < Host.SentIntents.Count; mIntents++) sb.Append("intent> ").AppendLine(IntentText(Host.SentIntents[mIntents]));
 		for (; mToasts < Host.Toasts.Count; mToasts++) sb.Append("toast> ").AppendLine(Host.Toasts[mToasts]);
+		for (; mFeedback < Host.Feedback.Count; mFeedback++) sb.Append("feedback> ").AppendLine(Host.Feedback[mFeedback]);
 		Recorded(sb, "Localytics", Com.Localytics.Android.Localytics.Received);
 		Recorded(sb, "Adobe", Com.Adobe.Mobile.Analytics.Received);
 		Recorded(sb, "AppsFlyer", Com.Appsflyer.AppsFlyerLib.Instance.Received);
@@ -188,6 +200,20 @@ public sealed class DeviceProcess : IDisposable
 	public string Output { get; }
 
 	public static DeviceProcess Start(string dataDir, string apiUrl) { return new DeviceProcess(dataDir, apiUrl); }
+
+	/// <summary>Leaves in dataDir the login an earlier version of the app kept (the --stored-login run).</summary>
+	public static void StoreLogin(string dataDir, string email, string password)
+	{
+		var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
+		foreach (var arg in new[] { typeof(DeviceProcess).Assembly.Location, "--stored-login", email, password }) start.ArgumentList.Add(arg);
+		start.Environment["ANDROID_STANDIN_DATA"] = dataDir;
+		using (var p = Process.Start(start))
+		{
+			var log = p.StandardError.ReadToEndAsync();
+			p.WaitForExit();
+			if (p.ExitCode != 0) throw new InvalidOperationException("--stored-login failed\n" + log.Result);
+		}
+	}
 
 	/// <summary>Runs one device command and returns the screen it printed.</summary>
 	public string Run(string command)

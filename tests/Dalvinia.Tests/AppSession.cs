@@ -26,10 +26,12 @@ namespace Dalvinia.Tests
 
 		public string Run(string command) { return Device.Run(command); }
 
-		/// <summary>Ends the app process and starts it again on the same files, as a user reopening it.</summary>
-		public string Restart()
+		/// <summary>Ends the app process and starts it again on the same files, as a user reopening it;
+		/// whileStopped runs between.</summary>
+		public string Restart(Action whileStopped = null)
 		{
 			Device.Dispose();
+			whileStopped?.Invoke();
 			Device = DeviceProcess.Start(DataDir, Server.Urls.First() + "/");
 			return Device.Output;
 		}

@@ -1,0 +1,172 @@
+using Xunit;
+
+namespace Dalvinia.Tests
+{
+	/// <summary>
+	/// The library screens on the device from the start (jobs 2-7) and the stored-login migration at start (job 22).
+	/// </summary>
+	[Collection("DefaultContext")]
+	public class LibraryScreenTests
+	{
+		private const string Reader = "000000b1-0000-4000-8000-000000000158";
+
+		private static AppSession AtGcse(params string[] serverArgs)
+		{
+			var app = new AppSession(serverArgs);
+			app.Run("wait GCSE");
+			app.Run("tap GCSE");
+			app.Run("wait Biology");
+			return app;
+		}
+
+		/// <summary>Looks again until no progress bar shows.</summary>
+		private static string Settle(AppSession app)
+		{
+			string screen;
+			int i = 0;
+			do screen = app.Run("screen"); while (screen.Contains("/100)") && ++i < 60);
+			return screen;
+		}
+
+		private static string Until(AppSession app, string text)
+		{
+			string seen = "";
+			for (int i = 0; i < 40 && !seen.Contains(text); i++) seen += app.Run("screen");
+			return seen;
+		}
+
+		[Fact]
+		public void PickingAQualificationShowsItsSubjects()
+		{
+			using (var app = AtGcse())
+				Assert.Matches("== MainActivity \"GCSE\"\n.*\n +\\[0\\] Biology\n +\\[1\\] Chemistry\n +\\[2\\] English Literature", app.Run("screen"));
+		}
+
+		[Fact]
+		public void AQualificationWithoutSubjectsOpensItsProduct()
+		{
+			using (var app = new AppSession())
+			{
+				app.Run("wait Driving Theory");
+				app.Run("tap Driving Theory");
+				var screen = app.Run("wait Road signs");
+				Assert.Contains("== MainActivity \"Driving Theory Test Pack\"", screen);
+				Assert.Contains("Road signs", screen);
+			}
+		}
+
+		[Fact]
+		public void ASubjectWithTwoExaminersShowsTheExaminerList()
+		{
+			using (var app = AtGcse())
+				Assert.Matches("\"Examiners\"\n.*\n +\\[0\\] AQA\n +\\[1\\] OCR", app.Run("tap Biology"));
+		}
+
+		[Fact]
+		public void AnExaminersProductListLeadsToAFetchedProduct()
+		{
+			using (var app = AtGcse())
+			{
+				app.Run("tap Biology");
+				var screen = app.Run("tap AQA");
+				Assert.Contains("== MainActivity \"Products\"", screen);
+				Assert.Contains("[1] AQA GCSE Biology Sample", screen);
+
+				app.Run("tap AQA GCSE Biology Question Pack");
+				Assert.Contains("== MainActivity \"GCSE\"", Settle(app));
+				app.Run("tap Biology");
+				screen = app.Run("wait Cell biology");
+				Assert.Contains("== MainActivity \"AQA GCSE Biology Question Pack\"", screen);
+				Assert.Contains("Cell biology", screen);
+			}
+		}
+
+		[Fact]
+		public void ADownloadFromTheSubjectsShowsProgressThenOpensTheProduct()
+		{
+			// A slow server, so the download is seen running. Chemistry has one examiner with one product.
+			using (var app = AtGcse("--latency", "600"))
+			{
+				Assert.Contains("Chemistry | (progressBar", app.Run("tap Chemistry"));
+				Assert.Contains("[0] Chemistry\n", Settle(app));
+				app.Run("tap Chemistry");
+				var screen = app.Run("wait Atomic structure");
+				Assert.Contains("== MainActivity \"Edexcel GCSE Chemistry Question Pack\"", screen);
+				Assert.Contains("Atomic structure", screen);
+			}
+		}
+
+		[Fact]
+		public void SwipingASubjectAwayRemovesItsProducts()
+		{
+			using (var app = AtGcse())
+			{
+				app.Run("tap English Literature");
+				Assert.Contains("[0] English Literature\n", Settle(app));
+				Assert.Contains("[0] Delete", app.Run("swipe left 0"));
+				Assert.Contains("[0] English Literature\n", app.Run("swipe right 0"));
+
+				app.Run("swipe left 0");
+				var screen = app.Run("tap delete_button") + Settle(app);
+				Assert.Contains("Subject Removed {SubjectProperties.subjectId=000000a2-0000-4000-8000-000000000155", screen);
+				Assert.Matches("\\[0\\] Biology\n +\\[1\\] Chemistry\n +\\[2\\] English Literature\n", Settle(app));
+			}
+		}
+
+		[Fact]
+		public void TheBookshelfOpensDeletesAndDownloadsBooks()
+		{
+			using (var app = AtGcse())
+			{
+				app.Run("tap Biology");
+				app.Run("tap AQA");
+				app.Run("tap AQA GCSE Biology Question Pack");
+				Settle(app);
+				app.Run("tap Biology");
+				app.Run("tap More");
+				app.Run("wait Free");
+				app.Run("tap Free");
+				app.Run("tap Free");
+				Settle(app);
+				app.Run("back");
+
+				var screen = app.Run("tap Biology");
+				Assert.Contains("== MainActivity \"Products\"\n  list recyclerView (3 rows)", screen);
+				Assert.Contains("TagScreen Bookshelf", screen);
+				app.Run("swipe left 0");
+				app.Run("tap delete_button");
+				Assert.Contains("[0] AQA GCSE Biology Question Pack | J. Hartley | Northgate Education | Free\n", app.Run("wait Free"));
+				app.Run("tap Free");
+				Assert.Contains("[0] AQA GCSE Biology Question Pack | J. Hartley | Northgate Education\n", Settle(app));
+				Assert.Contains("== MainActivity \"OCR GCSE Biology Question Pack\"", app.Run("item 2"));
+			}
+		}
+
+		[Fact]
+		public void AStoredLoginIsMigratedOnStart()
+		{
+			using (var app = new AppSession())
+			{
+				var screen = app.Restart(() => DeviceProcess.StoreLogin(app.DataDir, "reader@example.com", "revise123"));
+				screen += Until(app, "Signed In");
+				Assert.Contains("SetCustomerId " + Reader + "\nanalytics> Localytics TagEvent Signed In", screen);
+				Assert.DoesNotContain("-- dialog", screen);
+				// The list loaded while the login cleared the store is loaded again.
+				Assert.Contains("[1] GCSE", app.Run("wait [1] GCSE"));
+				// The stored login is gone, so the next start does not sign in again.
+				Assert.DoesNotContain("Signed In", app.Restart() + app.Run("screen"));
+			}
+		}
+
+		[Fact]
+		public void AStoredLoginTheServerRefusesShowsMigrationLoginFailed()
+		{
+			using (var app = new AppSession())
+			{
+				app.Restart(() => DeviceProcess.StoreLogin(app.DataDir, "nobody@example.com", "secret"));
+				var screen = app.Run("wait Your saved login could not be used");
+				Assert.Contains("-- dialog\n  Error\n  Your saved login could not be used. Please sign in again.\n  [OK]", screen);
+			}
+		}
+	}
+}
