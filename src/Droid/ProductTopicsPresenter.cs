@@ -181,7 +181,7 @@ namespace Dalvinia.Droid
     {
       if (mSelectedSubtopic != null)
       {
-        if (mSelectedSubtopic.Questions == null || mSelectedSubtopic.Questions.Count == 0)
+        if (mSelectedSubtopic.ContentCount == 0)
         {
           ShowEmptyQuizError();
           return;

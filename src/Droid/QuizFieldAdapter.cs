@@ -112,13 +112,16 @@ namespace Dalvinia.Droid
         private void SetHtml(TextView textView, string html)
         {
             SpannableStringBuilder text = new SpannableStringBuilder(Html.FromHtml(html ?? ""));
-            foreach (URLSpan span in text.GetSpans(0, text.Length(), Java.Lang.Class.FromType(typeof(URLSpan))))
+            Java.Lang.Object[] links = text.GetSpans(0, text.Length(), Java.Lang.Class.FromType(typeof(URLSpan)));
+            foreach (URLSpan span in links)
             {
                 text.SetSpan(new LinkSpan(this, span.URL), text.GetSpanStart(span), text.GetSpanEnd(span), text.GetSpanFlags(span));
                 text.RemoveSpan(span);
             }
             textView.TextFormatted = text;
-            textView.MovementMethod = LinkMovementMethod.Instance;
+            // A movement method makes the text view take the taps, so an answer row without links
+            // keeps its item click.
+            if (links.Length > 0) textView.MovementMethod = LinkMovementMethod.Instance;
         }
 
         private void OnClick(FileClickDelegate click, string file)

@@ -69,6 +69,8 @@ namespace Android.App
 		/// <summary>Intents that left the app (view, send, mail, choosers, settings screens).</summary>
 		public static readonly List<Intent> SentIntents = new List<Intent>();
 		public static readonly List<string> Toasts = new List<string>();
+		/// <summary>What the user heard or felt: sounds played and vibrations.</summary>
+		public static readonly List<string> Feedback = new List<string>();
 		internal static readonly List<Dialog> Dialogs = new List<Dialog>();
 		public static IReadOnlyList<Dialog> OpenDialogs => Dialogs;
 		public static Dialog TopDialog => Dialogs.Count > 0 ? Dialogs[Dialogs.Count - 1] : null;
@@ -110,6 +112,7 @@ namespace Android.App
 			Dialogs.Clear();
 			SentIntents.Clear();
 			Toasts.Clear();
+			Feedback.Clear();
 			Receivers.Clear();
 			Application = null;
 			sStarted = false;

@@ -1,4 +1,4 @@
-// Stand-in for Android.Media (MediaPlayer, ExifInterface): sound is silent; EXIF orientation is read from the JPEG.
+// Stand-in for Android.Media (MediaPlayer, ExifInterface): sound is silent (Start records it in Host.Feedback); EXIF orientation is read from the JPEG.
 using System;
 using Android.Content;
 
@@ -6,9 +6,11 @@ namespace Android.Media
 {
 	public partial class MediaPlayer : Java.Lang.Object
 	{
-		public static MediaPlayer Create(Context context, int resid) { return new MediaPlayer(); }
+		private int mResId;
 
-		public void Start() { }
+		public static MediaPlayer Create(Context context, int resid) { return new MediaPlayer { mResId = resid }; }
+
+		public void Start() { Android.App.Host.Feedback.Add("sound " + Android.App.Host.Resources.Table.NameOf(mResId)); }
 	}
 
 	public partial class ExifInterface : Java.Lang.Object

@@ -182,6 +182,6 @@ namespace Android.OS
 	{
 		/// <summary>Total time vibrated, so a device can tell that it happened.</summary>
 		public long VibratedMillis { get; private set; }
-		public void Vibrate(long milliseconds) { VibratedMillis += milliseconds; }
+		public void Vibrate(long milliseconds) { VibratedMillis += milliseconds; Android.App.Host.Feedback.Add("vibrate " + milliseconds + " ms"); }
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Android.Text spans (SpannableStringBuilder, URLSpan, ClickableSpan), LinkMovementMethod and Java.Lang.Class, as the quiz screens call them.
+// Stand-in for Android.Text spans (SpannableStringBuilder, URLSpan, ClickableSpan), LinkMovementMethod and Java.Lang.Class, as the quiz screens call them; a device's tap on a link.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -92,6 +92,32 @@ namespace Android.Widget
 {
 	public partial class TextView
 	{
-		public Android.Text.Method.IMovementMethod MovementMethod { get; set; }
+		private Android.Text.Method.IMovementMethod mMovementMethod;
+
+		/// <summary>As on Android, a text view with a movement method is clickable: it takes the taps on it.</summary>
+		public Android.Text.Method.IMovementMethod MovementMethod
+		{
+			get => mMovementMethod;
+			set { mMovementMethod = value; Clickable = value != null; }
+		}
+	}
+}
+
+namespace Android.App
+{
+	public static partial class Host
+	{
+		/// <summary>A tap on the text of a ClickableSpan in a text view with a movement method: the span's OnClick.</summary>
+		public static bool TapLink(View view, string text)
+		{
+			if (!(view is Android.Widget.TextView tv) || tv.MovementMethod == null || !(tv.TextFormatted is Android.Text.SpannableStringBuilder spans)) return false;
+			var all = spans.ToString();
+			foreach (Android.Text.Style.ClickableSpan span in spans.GetSpans(0, spans.Length(), Java.Lang.Class.FromType(typeof(Android.Text.Style.ClickableSpan))))
+			{
+				int start = spans.GetSpanStart(span), end = spans.GetSpanEnd(span);
+				if (all.Substring(start, end - start).Contains(text)) { span.OnClick(tv); return true; }
+			}
+			return false;
+		}
 	}
 }

@@ -1,0 +1,176 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Dalvinia.Tests
+{
+	/// <summary>
+	/// The quiz screens on the device (jobs 10-14 and 18), on the AQA Biology pack of stubs/Server.
+	/// </summary>
+	[Collection("DefaultContext")]
+	public class QuizScreenTests
+	{
+		// Questions come in a random order: each question's start and its right answer.
+		static readonly string[][] Answers = { new[] { "Which organelle", "Mitochondrion" }, new[] { "Which structure", "Cell membrane" },
+			new[] { "What is the net", "Osmosis" }, new[] { "Which blood vessel", "Artery" } };
+
+		/// <summary>A fresh app: GCSE > Biology > AQA > the question pack, fetched, then opened from the subject.</summary>
+		static AppSession AtPack()
+		{
+			var app = new AppSession();
+			Run(app, "wait GCSE", "tap GCSE", "wait Biology", "tap Biology", "tap AQA", "tap AQA GCSE Biology Question Pack");
+			for (int i = 0; i < 20 && app.Run("screen").Contains("| (busy)"); i++) { }
+			Run(app, "tap Biology", "wait Start quiz");
+			return app;
+		}
+
+		static string Run(AppSession app, params string[] commands)
+		{
+			return commands.Aggregate("", (screen, command) => app.Run(command));
+		}
+
+		/// <summary>Taps each topic (or "Start quiz") in turn as it shows; returns the first question.</summary>
+		static string Quiz(AppSession app, params string[] taps)
+		{
+			foreach (var tap in taps) Run(app, "wait " + tap, "tap " + tap);
+			return app.Run("wait [0] 1 |");
+		}
+
+		static string Right(string screen) { return "tap " + Answers.First(a => screen.Contains(a[0]))[1]; }
+
+		static string Wrong(string screen)
+		{
+			string right = Answers.First(a => screen.Contains(a[0]))[1];
+			return "item " + Regex.Matches(screen, @"\[(\d)\] [A-D] \| ([^\n]+)\n").First(m => m.Groups[2].Value != right).Groups[1].Value;
+		}
+
+		static string Settings(AppSession app, params string[] commands)
+		{
+			Run(app, "menu home", "tap Quiz settings");
+			return Run(app, commands.Append("back").ToArray());
+		}
+
+		[Fact]
+		public void AQuizAnsweredRightWrongSkippedAndTimedOutEndsInItsResults()
+		{
+			using (var app = AtPack())
+			{
+				Settings(app, "type edit_timeout 3");
+				var question = Quiz(app, "Start quiz");
+				Assert.Contains("(progressBar", question);
+				var right = app.Run(Right(question));
+				Assert.Contains("feedback> sound correct", right);
+				Assert.Contains("Next", right);
+				var wrong = app.Run(Wrong(app.Run("tap Next")));
+				Assert.Contains("feedback> vibrate 500 ms\nfeedback> sound incorrect", wrong);
+				Assert.Matches(@"\[1\] [A-D] \| [^\n]+ \(disabled\)\n +\[2\] [A-D] \| [^\n]+ \(disabled\)\n +\[3\] (?![A-D] \|)[^\n]+\(disabled\)\n", wrong);
+				Run(app, "tap Next", "tap Skip", "tap Next");
+				Assert.DoesNotContain("! timed out", app.Run("wait Finish"));
+
+				var results = app.Run("tap Finish");
+				Assert.StartsWith("== MainActivity \"Quiz results\"", results);
+				Assert.Contains("[0] 25% | 1/4", results);
+				Assert.Matches(@"Time taken \| 00:\d\d", results);
+				Assert.Contains("Your performance | -", results);
+				Assert.Contains("Skip rate | 50%", results);
+			}
+		}
+
+		[Fact]
+		public void LeavingAQuizOffersToResumeItOrStartANewOne()
+		{
+			using (var app = AtPack())
+			{
+				var question = Quiz(app, "Start quiz");
+				Run(app, Right(question), "tap Next", "back");
+				Assert.Contains("You have an unfinished quiz here", app.Run("tap Start quiz"));
+				Assert.Contains("[0] 2 | ", app.Run("dialog Resume"));
+
+				app.Run("back");
+				app.Restart();
+				Run(app, "wait Biology", "tap Biology", "wait Start quiz");
+				Assert.Contains("[0] 2 | ", Run(app, "tap Start quiz", "dialog Resume"));
+				app.Run("back");
+				Assert.Contains("[0] 1 | ", Run(app, "tap Start quiz", "dialog Start new"));
+			}
+		}
+
+		[Fact]
+		public void AThumbnailZoomsAndAPassageOrALinkOpensItsFile()
+		{
+			using (var app = AtPack())
+			{
+				var screen = Quiz(app, "Cell biology", "Cell structure");
+				for (int i = 0; i < 2; i++, screen = Run(app, "tap Skip", "tap nextButton"))
+				{
+					if (screen.Contains("[thumbView]"))
+					{
+						Assert.StartsWith("== ZoomImageActivity", app.Run("tap thumbView"));
+						app.Run("tap Done");
+					}
+					else
+					{
+						Assert.Matches(@"web: file:///\S+/file_unzipped/passage1\.html\n", app.Run("tap Passage"));
+						app.Run("back");
+					}
+				}
+				app.Run("back");
+				Quiz(app, "Transport in cells");
+				Assert.Matches(@"web: file:///\S+/file_unzipped/membrane\.html\n", app.Run("tap partially permeable membrane"));
+				Assert.Contains("[0] 1 | What is the net movement", app.Run("back"));
+			}
+		}
+
+		[Fact]
+		public void ResultsShareTheScoreAndReviewTheErrors()
+		{
+			using (var app = AtPack())
+			{
+				var question = Quiz(app, "Cell biology", "Transport in cells");
+				var results = Run(app, Wrong(question), "tap Finish");
+				Assert.Contains("[0] 0% | 0/1", results);
+
+				var shared = app.Run("menu action_share_result");
+				Assert.Contains("intent> android.intent.action.CHOOSER android.intent.extra.INTENT=(android.intent.action.SEND type=text/plain "
+					+ "android.intent.extra.TEXT=I scored 0% in a quiz on AQA GCSE Biology Question Pack, Biology with Dalvinia.)", shared);
+
+				var review = app.Run("tap Review errors");
+				Assert.StartsWith("== MainActivity \"Review errors\"", review);
+				Assert.Matches(@"\[0\] 1 \| What is the net[^\n]*\n +\[1\] [A-D] \| Osmosis \(disabled\)\n +\[2\] [A-D] \| ", review);
+			}
+		}
+
+		[Fact]
+		public void QuizHistoryListsTheNewestFirst()
+		{
+			using (var app = AtPack())
+			{
+				Quiz(app, "Cell biology", "Transport in cells");
+				Run(app, "tap Skip", "tap Finish", "back", "back");
+				Quiz(app, "Organisation", "The heart");
+				Run(app, "tap Artery", "tap Finish");
+				var history = app.Run("tap Quiz history");
+				Assert.Matches(@"\[0\] The heart \| [^\n]+ \| 100%[^\n]*\n +\[1\] Transport in cells \| [^\n]+ \| 0%", history);
+			}
+		}
+
+		[Fact]
+		public void NewQuizSettingsApplyToTheNextQuiz()
+		{
+			using (var app = AtPack())
+			{
+				var settings = Settings(app, "tap Timer", "type edit_num_questions 2", "tap Never");
+				Assert.Contains("[0] Start quiz", settings);
+
+				// A topic whose questions are all in its subtopics.
+				var question = Quiz(app, "Cell biology", "Start quiz");
+				Assert.Contains("[0] 1 | ", question);
+				Assert.DoesNotContain("(progressBar", question);
+				var wrong = app.Run(Wrong(question));
+				Assert.Equal(5, Regex.Matches(wrong, @"\(disabled\)\n").Count);
+				Assert.Contains("Finish", Run(app, "tap Next", "tap Skip"));
+				Assert.Contains("Skip rate | 50%", app.Run("tap Finish"));
+			}
+		}
+	}
+}
