@@ -27,7 +27,7 @@ namespace Dalvinia.Tests
 		/// <summary>Until no download shows its progress in a row.</summary>
 		static void Settle(AppSession app)
 		{
-			for (int i = 0; i < 20 && app.Run("screen").Contains("| (busy)"); i++) { }
+			for (int i = 0; i < 20 && app.Run("screen").Contains("/100)"); i++) { }
 		}
 
 		[Fact]

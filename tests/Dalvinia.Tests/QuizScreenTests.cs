@@ -19,7 +19,7 @@ namespace Dalvinia.Tests
 		{
 			var app = new AppSession();
 			Run(app, "wait GCSE", "tap GCSE", "wait Biology", "tap Biology", "tap AQA", "tap AQA GCSE Biology Question Pack");
-			for (int i = 0; i < 20 && app.Run("screen").Contains("| (busy)"); i++) { }
+			for (int i = 0; i < 20 && app.Run("screen").Contains("/100)"); i++) { }
 			Run(app, "tap Biology", "wait Start quiz");
 			return app;
 		}
