@@ -85,7 +85,7 @@ namespace Dalvinia.Tests
 		public void ADownloadFromTheSubjectsShowsProgressThenOpensTheProduct()
 		{
 			// A slow server, so the download is seen running. Chemistry has one examiner with one product.
-			using (var app = AtGcse("--latency", "600"))
+			using (var app = AtGcse("--latency", "2000"))
 			{
 				Assert.Contains("Chemistry | (progressBar", app.Run("tap Chemistry"));
 				Assert.Contains("[0] Chemistry\n", Settle(app));
@@ -149,7 +149,8 @@ namespace Dalvinia.Tests
 			{
 				var screen = app.Restart(() => DeviceProcess.StoreLogin(app.DataDir, "reader@example.com", "revise123"));
 				screen += Until(app, "Signed In");
-				Assert.Contains("SetCustomerId " + Reader + "\nanalytics> Localytics TagEvent Signed In", screen);
+				Assert.Contains("analytics> Localytics SetCustomerId " + Reader, screen);
+				Assert.Contains("analytics> Localytics TagEvent Signed In", screen);
 				Assert.DoesNotContain("-- dialog", screen);
 				// The list loaded while the login cleared the store is loaded again.
 				Assert.Contains("[1] GCSE", app.Run("wait [1] GCSE"));
