@@ -26,6 +26,23 @@ namespace Dalvinia.Tests
 
 		public string Run(string command) { return Device.Run(command); }
 
+		/// <summary>Runs the commands in turn; returns the last screen.</summary>
+		public string Run(params string[] commands)
+		{
+			string screen = null;
+			foreach (var command in commands) screen = Device.Run(command);
+			return screen;
+		}
+
+		/// <summary>Looks again until no download shows its progress in a row; returns the last screen.</summary>
+		public string Settle()
+		{
+			string screen;
+			int i = 0;
+			do screen = Run("screen"); while (screen.Contains("/100)") && ++i < 60);
+			return screen;
+		}
+
 		/// <summary>Ends the app process and starts it again on the same files, as a user reopening it;
 		/// whileStopped runs between.</summary>
 		public string Restart(Action whileStopped = null)

@@ -19,14 +19,6 @@ namespace Dalvinia.Tests
 			return app;
 		}
 
-		/// <summary>Looks again until no progress bar shows.</summary>
-		private static string Settle(AppSession app)
-		{
-			string screen;
-			int i = 0;
-			do screen = app.Run("screen"); while (screen.Contains("/100)") && ++i < 60);
-			return screen;
-		}
 
 		private static string Until(AppSession app, string text)
 		{
@@ -73,7 +65,7 @@ namespace Dalvinia.Tests
 				Assert.Contains("[1] AQA GCSE Biology Sample", screen);
 
 				app.Run("tap AQA GCSE Biology Question Pack");
-				Assert.Contains("== MainActivity \"GCSE\"", Settle(app));
+				Assert.Contains("== MainActivity \"GCSE\"", app.Settle());
 				app.Run("tap Biology");
 				screen = app.Run("wait Cell biology");
 				Assert.Contains("== MainActivity \"AQA GCSE Biology Question Pack\"", screen);
@@ -87,8 +79,8 @@ namespace Dalvinia.Tests
 			// A slow server, so the download is seen running. Chemistry has one examiner with one product.
 			using (var app = AtGcse("--latency", "2000"))
 			{
-				Assert.Contains("Chemistry | (progressBar", app.Run("tap Chemistry"));
-				Assert.Contains("[0] Chemistry\n", Settle(app));
+				Assert.Contains("Chemistry | (progressBar", app.Run("tap Chemistry", "wait Chemistry | (progressBar"));
+				Assert.Contains("[0] Chemistry\n", app.Settle());
 				app.Run("tap Chemistry");
 				var screen = app.Run("wait Atomic structure");
 				Assert.Contains("== MainActivity \"Edexcel GCSE Chemistry Question Pack\"", screen);
@@ -102,14 +94,14 @@ namespace Dalvinia.Tests
 			using (var app = AtGcse())
 			{
 				app.Run("tap English Literature");
-				Assert.Contains("[0] English Literature\n", Settle(app));
+				Assert.Contains("[0] English Literature\n", app.Settle());
 				Assert.Contains("[0] Delete", app.Run("swipe left 0"));
 				Assert.Contains("[0] English Literature\n", app.Run("swipe right 0"));
 
 				app.Run("swipe left 0");
-				var screen = app.Run("tap delete_button") + Settle(app);
+				var screen = app.Run("tap delete_button") + app.Settle();
 				Assert.Contains("Subject Removed {SubjectProperties.subjectId=000000a2-0000-4000-8000-000000000155", screen);
-				Assert.Matches("\\[0\\] Biology\n +\\[1\\] Chemistry\n +\\[2\\] English Literature\n", Settle(app));
+				Assert.Matches("\\[0\\] Biology\n +\\[1\\] Chemistry\n +\\[2\\] English Literature\n", app.Settle());
 			}
 		}
 
@@ -121,13 +113,13 @@ namespace Dalvinia.Tests
 				app.Run("tap Biology");
 				app.Run("tap AQA");
 				app.Run("tap AQA GCSE Biology Question Pack");
-				Settle(app);
+				app.Settle();
 				app.Run("tap Biology");
 				app.Run("tap More");
 				app.Run("wait Free");
 				app.Run("tap Free");
 				app.Run("tap Free");
-				Settle(app);
+				app.Settle();
 				app.Run("back");
 
 				var screen = app.Run("tap Biology");
@@ -137,7 +129,7 @@ namespace Dalvinia.Tests
 				app.Run("tap delete_button");
 				Assert.Contains("[0] AQA GCSE Biology Question Pack | J. Hartley | Northgate Education | Free\n", app.Run("wait Free"));
 				app.Run("tap Free");
-				Assert.Contains("[0] AQA GCSE Biology Question Pack | J. Hartley | Northgate Education\n", Settle(app));
+				Assert.Contains("[0] AQA GCSE Biology Question Pack | J. Hartley | Northgate Education\n", app.Settle());
 				Assert.Contains("== MainActivity \"OCR GCSE Biology Question Pack\"", app.Run("item 2"));
 			}
 		}

@@ -12,22 +12,9 @@ namespace Dalvinia.Tests
 		/// <summary>GCSE > Biology > AQA > the question pack, fetched, then opened from the subject.</summary>
 		static string OpenBiologyPack(AppSession app)
 		{
-			Run(app, "wait GCSE", "item 1", "wait Biology", "item 0", "wait AQA", "item 0", "wait Sample", "item 0");
-			Settle(app);
-			return Run(app, "item 0", "wait Start quiz");
-		}
-
-		static string Run(AppSession app, params string[] commands)
-		{
-			string screen = null;
-			foreach (var command in commands) screen = app.Run(command);
-			return screen;
-		}
-
-		/// <summary>Until no download shows its progress in a row.</summary>
-		static void Settle(AppSession app)
-		{
-			for (int i = 0; i < 20 && app.Run("screen").Contains("/100)"); i++) { }
+			app.Run("wait GCSE", "item 1", "wait Biology", "item 0", "wait AQA", "item 0", "wait Sample", "item 0");
+			app.Settle();
+			return app.Run("item 0", "wait Start quiz");
 		}
 
 		[Fact]
@@ -53,14 +40,14 @@ namespace Dalvinia.Tests
 			using (var app = new AppSession())
 			{
 				OpenBiologyPack(app);
-				Run(app, "item 2", "item 1", "tap nextButton", "tap nextButton", "wait Quiz results", "back", "back");
+				app.Run("item 2", "item 1", "tap nextButton", "tap nextButton", "wait Quiz results", "back", "back");
 				Assert.Contains("Topics learned | 0%", app.Run("tap Progress"));
 
-				var topics = Run(app, "tap Topics", "swipe right 1", "tap Mark as learned");
+				var topics = app.Run("tap Topics", "swipe right 1", "tap Mark as learned");
 				Assert.Matches(@"\[3\] [^\n]*Cell biology", topics);
 				Assert.Contains("Topics learned | 75%", app.Run("tap Progress"));
 
-				Run(app, "tap Topics", "swipe right 3", "tap Mark as not learned");
+				app.Run("tap Topics", "swipe right 3", "tap Mark as not learned");
 				Assert.Contains("Topics learned | 0%", app.Run("tap Progress"));
 			}
 		}
@@ -71,8 +58,8 @@ namespace Dalvinia.Tests
 			using (var app = new AppSession())
 			{
 				OpenBiologyPack(app);
-				Run(app, "item 1", "item 2", "tap Osmosis", "tap nextButton", "wait Quiz results", "back", "back");
-				Run(app, "item 2", "item 1", "tap nextButton", "tap nextButton", "wait Quiz results", "back", "back");
+				app.Run("item 1", "item 2", "tap Osmosis", "tap nextButton", "wait Quiz results", "back", "back");
+				app.Run("item 2", "item 1", "tap nextButton", "tap nextButton", "wait Quiz results", "back", "back");
 
 				var progress = app.Run("tap Progress");
 				Assert.Contains("Average score | 50%", progress);
@@ -107,13 +94,13 @@ namespace Dalvinia.Tests
 			using (var app = new AppSession())
 			{
 				OpenBiologyPack(app);
-				var more = Run(app, "tap More", "wait OCR");
+				var more = app.Run("tap More", "wait OCR");
 				Assert.Contains("[0] Edexcel GCSE Chemistry Question Pack | M. Lindqvist | Fieldside Press | Free (disabled)", more);
 				Assert.Contains("[1] OCR GCSE Biology Question Pack | R. Osei | Northgate Education | Free (disabled)", more);
 
 				app.Run("tap Free");
-				Settle(app);
-				var opened = Run(app, "item 0", "wait Atomic structure");
+				app.Settle();
+				var opened = app.Run("item 0", "wait Atomic structure");
 				Assert.StartsWith("== MainActivity \"Edexcel GCSE Chemistry Question Pack\"", opened);
 				Assert.Contains("[1] Atomic structure | 3 questions", opened);
 			}

@@ -18,21 +18,16 @@ namespace Dalvinia.Tests
 		static AppSession AtPack()
 		{
 			var app = new AppSession();
-			Run(app, "wait GCSE", "tap GCSE", "wait Biology", "tap Biology", "tap AQA", "tap AQA GCSE Biology Question Pack");
-			for (int i = 0; i < 20 && app.Run("screen").Contains("/100)"); i++) { }
-			Run(app, "tap Biology", "wait Start quiz");
+			app.Run("wait GCSE", "tap GCSE", "wait Biology", "tap Biology", "tap AQA", "tap AQA GCSE Biology Question Pack");
+			app.Settle();
+			app.Run("tap Biology", "wait Start quiz");
 			return app;
-		}
-
-		static string Run(AppSession app, params string[] commands)
-		{
-			return commands.Aggregate("", (screen, command) => app.Run(command));
 		}
 
 		/// <summary>Taps each topic (or "Start quiz") in turn as it shows; returns the first question.</summary>
 		static string Quiz(AppSession app, params string[] taps)
 		{
-			foreach (var tap in taps) Run(app, "wait " + tap, "tap " + tap);
+			foreach (var tap in taps) app.Run("wait " + tap, "tap " + tap);
 			return app.Run("wait [0] 1 |");
 		}
 
@@ -46,8 +41,8 @@ namespace Dalvinia.Tests
 
 		static string Settings(AppSession app, params string[] commands)
 		{
-			Run(app, "menu home", "tap Quiz settings");
-			return Run(app, commands.Append("back").ToArray());
+			app.Run("menu home", "tap Quiz settings");
+			return app.Run(commands.Append("back").ToArray());
 		}
 
 		[Fact]
@@ -64,7 +59,7 @@ namespace Dalvinia.Tests
 				var wrong = app.Run(Wrong(app.Run("tap Next")));
 				Assert.Contains("feedback> vibrate 500 ms\nfeedback> sound incorrect", wrong);
 				Assert.Matches(@"\[1\] [A-D] \| [^\n]+ \(disabled\)\n +\[2\] [A-D] \| [^\n]+ \(disabled\)\n +\[3\] (?![A-D] \|)[^\n]+\(disabled\)\n", wrong);
-				Run(app, "tap Next", "tap Skip", "tap Next");
+				app.Run("tap Next", "tap Skip", "tap Next");
 				Assert.DoesNotContain("! timed out", app.Run("wait Finish"));
 
 				var results = app.Run("tap Finish");
@@ -82,16 +77,16 @@ namespace Dalvinia.Tests
 			using (var app = AtPack())
 			{
 				var question = Quiz(app, "Start quiz");
-				Run(app, Right(question), "tap Next", "back");
+				app.Run(Right(question), "tap Next", "back");
 				Assert.Contains("You have an unfinished quiz here", app.Run("tap Start quiz"));
 				Assert.Contains("[0] 2 | ", app.Run("dialog Resume"));
 
 				app.Run("back");
 				app.Restart();
-				Run(app, "wait Biology", "tap Biology", "wait Start quiz");
-				Assert.Contains("[0] 2 | ", Run(app, "tap Start quiz", "dialog Resume"));
+				app.Run("wait Biology", "tap Biology", "wait Start quiz");
+				Assert.Contains("[0] 2 | ", app.Run("tap Start quiz", "dialog Resume"));
 				app.Run("back");
-				Assert.Contains("[0] 1 | ", Run(app, "tap Start quiz", "dialog Start new"));
+				Assert.Contains("[0] 1 | ", app.Run("tap Start quiz", "dialog Start new"));
 			}
 		}
 
@@ -101,7 +96,7 @@ namespace Dalvinia.Tests
 			using (var app = AtPack())
 			{
 				var screen = Quiz(app, "Cell biology", "Cell structure");
-				for (int i = 0; i < 2; i++, screen = Run(app, "tap Skip", "tap nextButton"))
+				for (int i = 0; i < 2; i++, screen = app.Run("tap Skip", "tap nextButton"))
 				{
 					if (screen.Contains("[thumbView]"))
 					{
@@ -127,7 +122,7 @@ namespace Dalvinia.Tests
 			using (var app = AtPack())
 			{
 				var question = Quiz(app, "Cell biology", "Transport in cells");
-				var results = Run(app, Wrong(question), "tap Finish");
+				var results = app.Run(Wrong(question), "tap Finish");
 				Assert.Contains("[0] 0% | 0/1", results);
 
 				var shared = app.Run("menu action_share_result");
@@ -146,9 +141,9 @@ namespace Dalvinia.Tests
 			using (var app = AtPack())
 			{
 				Quiz(app, "Cell biology", "Transport in cells");
-				Run(app, "tap Skip", "tap Finish", "back", "back");
+				app.Run("tap Skip", "tap Finish", "back", "back");
 				Quiz(app, "Organisation", "The heart");
-				Run(app, "tap Artery", "tap Finish");
+				app.Run("tap Artery", "tap Finish");
 				var history = app.Run("tap Quiz history");
 				Assert.Matches(@"\[0\] The heart \| [^\n]+ \| 100%[^\n]*\n +\[1\] Transport in cells \| [^\n]+ \| 0%", history);
 			}
@@ -168,7 +163,7 @@ namespace Dalvinia.Tests
 				Assert.DoesNotContain("(progressBar", question);
 				var wrong = app.Run(Wrong(question));
 				Assert.Equal(5, Regex.Matches(wrong, @"\(disabled\)\n").Count);
-				Assert.Contains("Finish", Run(app, "tap Next", "tap Skip"));
+				Assert.Contains("Finish", app.Run("tap Next", "tap Skip"));
 				Assert.Contains("Skip rate | 50%", app.Run("tap Finish"));
 			}
 		}
