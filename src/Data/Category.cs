@@ -78,8 +78,11 @@ namespace Dalvinia.Data
 			set
 			{
 				SetValue(Attributes.IsLearned, value);
-				if (Product != null)
-					Product.InvalidateScore();
+				Category root = this;
+				while (root.Parent != null)
+					root = root.Parent;
+				if (root.Product != null)
+					root.Product.InvalidateScore();
 			}
 		}
 

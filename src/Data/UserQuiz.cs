@@ -69,6 +69,7 @@ namespace Dalvinia.Data
             }
         }
 
+        [JsonProperty("result")]
         [ManagedProperty(Attributes.Result)]
         public int Result
         {
@@ -83,6 +84,7 @@ namespace Dalvinia.Data
             set { SetValue(Attributes.QuestionsSkipped, value); }
         }
 
+        [JsonProperty("total_questions")]
         [ManagedProperty(Attributes.TotalQuestions)]
         public int TotalQuestions
         {

@@ -13,6 +13,7 @@ namespace Dalvinia.Droid
     public class ProductMorePresenter : ProductPagePresenterBase
     {
         private volatile bool mAttached = false;
+        private bool mLoadFailed = false;
         private FragmentBase mFragment;
         private NavigationData mData;
         private Product mProduct;
@@ -32,6 +33,7 @@ namespace Dalvinia.Droid
             mProduct = product;
             mRelatedProducts = null;
             mAdapter = null;
+            mLoadFailed = false;
             LoadRelatedProducts();
         }
 
@@ -41,6 +43,12 @@ namespace Dalvinia.Droid
             mListView = rootView.FindViewById<ListView>(Resource.Id.list_view);
             mProgressBar = rootView.FindViewById(Resource.Id.ProgressBar);
             PopulateView();
+            // A load that failed before the page was attached is tried again now.
+            if (mLoadFailed)
+            {
+                mLoadFailed = false;
+                LoadRelatedProducts();
+            }
         }
 
         public override void Detach()
@@ -60,6 +68,10 @@ namespace Dalvinia.Droid
             {
                 mProgressBar.Visibility = ViewStates.Gone;
                 ErrorHelper.ShowLoadingError(mFragment.Activity, 0, result.Error, Android.Resource.String.Ok);
+            }
+            else
+            {
+                mLoadFailed = true;
             }
         }
 

@@ -46,15 +46,15 @@ namespace Dalvinia.Droid
             vibration.Checked = settings.FeedBackVibrationOn;
             vibration.CheckedChange += (s, e) => settings.FeedBackVibrationOn = e.IsChecked;
 
-            // A value that is not a number, such as an emptied field, is not stored.
+            // A value that is not a number above 0, such as an emptied field, is not stored.
             int value;
             EditText timeout = view.FindViewById<EditText>(Resource.Id.edit_timeout);
             timeout.Text = settings.TimeoutInSeconds.ToString();
-            timeout.TextChanged += (s, e) => { if (int.TryParse(timeout.Text, out value)) settings.TimeoutInSeconds = value; };
+            timeout.TextChanged += (s, e) => { if (int.TryParse(timeout.Text, out value) && value > 0) settings.TimeoutInSeconds = value; };
 
             EditText questions = view.FindViewById<EditText>(Resource.Id.edit_num_questions);
             questions.Text = settings.NumberOfQuestions.ToString();
-            questions.TextChanged += (s, e) => { if (int.TryParse(questions.Text, out value)) settings.NumberOfQuestions = value; };
+            questions.TextChanged += (s, e) => { if (int.TryParse(questions.Text, out value) && value > 0) settings.NumberOfQuestions = value; };
 
             RadioGroup explanation = view.FindViewById<RadioGroup>(Resource.Id.radio_explanation);
             explanation.Check(EXPLANATION_BUTTONS[settings.ShowExplanation]);

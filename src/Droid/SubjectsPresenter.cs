@@ -187,7 +187,10 @@ namespace Dalvinia.Droid
             INavigator n = mFragment.Navigator;
             // Subjects that already have fetched products need no download listener.
             if(nd.Subject.FetchedProducts.Count == 0)
+            {
+                n.Event -= this.OnNavigationEvent;
                 n.Event += this.OnNavigationEvent;
+            }
             n.Next(NavigationScreen.QUALIFICATION, NavigationAction.SELECT_SUBJECT, nd);
         }
 

@@ -136,9 +136,11 @@ public static class DalviniaServer
                 ["id"] = Guid.NewGuid().ToString(),
                 ["type"] = "quiz",
                 ["title"] = (string)form["product"]?["name"],
-                ["created_at"] = DateTime.UtcNow.ToString("o"),
+                ["created_at"] = DateTimeOffset.UtcNow.ToString("o"),
                 ["created_by_id"] = me.Id,
                 ["question_pack_id"] = (string)form["product"]?["question_pack_id"],
+                ["result"] = (int?)form["attempt"] ?? 0,
+                ["total_questions"] = form["questions"]?.AsArray().Count ?? 0,
             };
             foreach (var answer in form["answers"]?.AsObject() ?? new JsonObject())
                 if (answer.Value != null && Answers.TryGetValue((string)answer.Value, out var a) && (bool)a["correct"])

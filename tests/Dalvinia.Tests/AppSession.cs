@@ -11,7 +11,7 @@ namespace Dalvinia.Tests
 	/// </summary>
 	public sealed class AppSession : IDisposable
 	{
-		public readonly WebApplication Server;
+		public WebApplication Server { get; private set; }
 		public readonly string DataDir = Path.Combine(Path.GetTempPath(), "dalvinia-device-" + Guid.NewGuid().ToString("N"));
 		public DeviceProcess Device { get; private set; }
 
@@ -41,6 +41,17 @@ namespace Dalvinia.Tests
 			int i = 0;
 			do screen = Run("screen"); while (screen.Contains("/100)") && ++i < 60);
 			return screen;
+		}
+
+		/// <summary>Stops the server, runs whileDown, and starts it again at the same address; its users and their
+		/// state stay, as the server keeps them in its statics.</summary>
+		public void ServerDown(Action whileDown)
+		{
+			string url = Server.Urls.First();
+			Server.StopAsync().Wait();
+			whileDown();
+			Server = DalviniaServer.Create(new[] { "--urls", url });
+			Server.StartAsync().Wait();
 		}
 
 		/// <summary>Ends the app process and starts it again on the same files, as a user reopening it;

@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Dalvinia.Tests
@@ -59,13 +60,16 @@ namespace Dalvinia.Tests
 		{
 			using (var app = AtGcse())
 			{
-				app.Run("tap Biology");
+				// Opened twice before: one download is still tracked once.
+				app.Run("tap Biology", "back", "tap Biology", "back", "tap Biology");
 				var screen = app.Run("tap AQA");
 				Assert.Contains("== MainActivity \"Products\"", screen);
 				Assert.Contains("[1] AQA GCSE Biology Sample", screen);
 
-				app.Run("tap AQA GCSE Biology Question Pack");
+				var downloaded = app.Run("tap AQA GCSE Biology Question Pack");
+				for (int i = 0; i < 40 && !downloaded.Contains("TagEvent Product Downloaded"); i++) downloaded += app.Run("screen");
 				Assert.Contains("== MainActivity \"GCSE\"", app.Settle());
+				Assert.Single(Regex.Matches(downloaded + app.Run("screen"), "Localytics TagEvent Product Downloaded"));
 				app.Run("tap Biology");
 				screen = app.Run("wait Cell biology");
 				Assert.Contains("== MainActivity \"AQA GCSE Biology Question Pack\"", screen);

@@ -49,6 +49,9 @@ namespace Dalvinia.Tests
 
 				app.Run("tap Topics", "swipe right 3", "tap Mark as not learned");
 				Assert.Contains("Topics learned | 0%", app.Run("tap Progress"));
+
+				app.Run("tap Topics", "item 1", "swipe right 2", "tap Mark as learned", "back");
+				Assert.Contains("Topics learned | 25%", app.Run("tap Progress"));
 			}
 		}
 
@@ -94,6 +97,8 @@ namespace Dalvinia.Tests
 			using (var app = new AppSession())
 			{
 				OpenBiologyPack(app);
+				// Opened while the server is down: the list that failed to load is loaded again.
+				app.ServerDown(() => app.Run("back", "item 0", "wait Start quiz"));
 				var more = app.Run("tap More", "wait OCR");
 				Assert.Contains("[0] Edexcel GCSE Chemistry Question Pack | M. Lindqvist | Fieldside Press | Free (disabled)", more);
 				Assert.Contains("[1] OCR GCSE Biology Question Pack | R. Osei | Northgate Education | Free (disabled)", more);

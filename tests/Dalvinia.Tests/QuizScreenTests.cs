@@ -1,4 +1,8 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -149,12 +153,55 @@ namespace Dalvinia.Tests
 			}
 		}
 
+		/// <summary>The quizzes stubs/Server lists for reader@example.com on the AQA Biology pack.</summary>
+		static int ServerQuizzes(AppSession app)
+		{
+			using (var http = new HttpClient { BaseAddress = new Uri(app.Server.Urls.First() + "/") })
+			{
+				var login = http.PostAsync("users/login", new StringContent("{\"email\":\"reader@example.com\",\"password\":\"revise123\"}")).Result;
+				http.DefaultRequestHeaders.Add("X-ACCESS-TOKEN", (string)JsonNode.Parse(login.Content.ReadAsStringAsync().Result)["authentication_token"]);
+				return JsonNode.Parse(http.GetStringAsync("users/me/quizzes?question_pack_id=000000a4-0000-4000-8000-000000000001").Result).AsArray().Count;
+			}
+		}
+
+		static void SignInAndOpenThePack(AppSession app, Action whileStopped = null)
+		{
+			var screen = app.Restart(() => { whileStopped?.Invoke(); DeviceProcess.StoreLogin(app.DataDir, "reader@example.com", "revise123"); });
+			for (int i = 0; i < 40 && !screen.Contains("TagEvent Signed In"); i++) screen += app.Run("screen");
+			app.Run("wait GCSE", "tap GCSE", "wait Biology", "tap Biology", "tap AQA", "tap AQA GCSE Biology Question Pack");
+			app.Settle();
+			app.Run("tap Biology", "wait Start quiz");
+		}
+
+		[Fact]
+		public void ASignedInUsersQuizHistoryComesToTheirNextPhone()
+		{
+			using (var app = new AppSession())
+			{
+				SignInAndOpenThePack(app);
+				Quiz(app, "Cell biology", "Transport in cells");
+				app.Run("tap Skip", "tap Finish", "back", "back");
+				Quiz(app, "Organisation", "The heart");
+				app.Run("tap Artery", "tap Finish");
+				for (int i = 0; i < 40 && ServerQuizzes(app) < 2; i++) app.Run("screen");
+
+				// A fresh install, in another time zone than the server's.
+				Environment.SetEnvironmentVariable("TZ", "Europe/Berlin");
+				try { SignInAndOpenThePack(app, () => Directory.Delete(app.DataDir, true)); }
+				finally { Environment.SetEnvironmentVariable("TZ", null); }
+				Assert.Contains("Average score | 50%", app.Run("tap Progress"));
+				var history = app.Run("tap Quiz history");
+				Assert.Matches(@"\[0\] The heart \| [^\n]+ \| 100%[^\n]*\n +\[1\] Transport in cells \| [^\n]+ \| 0%", history);
+				Assert.DoesNotContain("hour", history);
+			}
+		}
+
 		[Fact]
 		public void NewQuizSettingsApplyToTheNextQuiz()
 		{
 			using (var app = AtPack())
 			{
-				var settings = Settings(app, "tap Timer", "type edit_num_questions 2", "tap Never");
+				var settings = Settings(app, "tap Timer", "type edit_num_questions 2", "type edit_num_questions 0", "tap Never");
 				Assert.Contains("[0] Start quiz", settings);
 
 				// A topic whose questions are all in its subtopics.
