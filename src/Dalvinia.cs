@@ -274,9 +274,10 @@ namespace Dalvinia
                 }),
                 new PersistentStoreMigration("v2", "v3", provider =>
                 {
-                    // Each migration step adds only what that version introduced. Existing rows
-                    // get the new columns with default values, and no data is rewritten.
-                    provider.AddProperty(typeof(Question), typeof(Question).GetManagedProperty("Score"));
+                    // Each migration step adds only what that version introduced. v3 introduced
+                    // Question's Score relationship, a join table rather than a column, and
+                    // EnsureDatabaseConsistency creates it after the migrations, so this step adds
+                    // nothing.
                 }),
                 new PersistentStoreMigration("v3", "v4", provider =>
                 {

@@ -16,7 +16,7 @@ namespace Dalvinia.Data.Store {
     public class SQLitePersistentStore : PersistentStore {
         /// <summary>
         /// Collects schema changes for one database file, then runs them all in one transaction in
-        /// Perform. Only AddProperty queues a command.
+        /// Perform. Only AddEntity and AddProperty queue a command.
         /// </summary>
         protected class SQLMigrationProvider : IStoreMigrationProvider {
             public SQLMigrationProvider(string databasePath) {
@@ -54,7 +54,9 @@ namespace Dalvinia.Data.Store {
             }
 
             public void AddEntity(System.Type entity) {
-                throw new System.NotImplementedException();
+                lock (PersistanceLock) {
+                    SQLCommands.Add(entity.GetTableCreationSQL());
+                }
             }
             
             public void RemoveEntity(System.Type entity) {
