@@ -138,6 +138,8 @@ namespace Dalvinia
             get; set;
         }
 
+        static Task _started;
+
         static User _currentUser;
         public static User CurrentUser
         {
@@ -350,8 +352,7 @@ namespace Dalvinia
             // GetCurrentUser and GetQualifications are started without waiting for them.
             // Initialize returns before sign-in or the fetch finishes, and callers await those
             // methods again to get the results.
-            GetCurrentUser();
-            GetQualifications();
+            _started = Task.WhenAll(GetCurrentUser(), GetQualifications());
             Start();
 
             // This runs after GetCurrentUser has started. Stored users with no token are deleted
@@ -464,6 +465,8 @@ namespace Dalvinia
         }
 
         /// <summary>
+        /// First waits for the sign-in and qualifications fetch Initialize started, so neither lands
+        /// after the clear.
         /// Clears the current user and all local data before trying the server. If the login fails,
         /// a fresh current user is fetched or registered so the app is never left without one.
         /// </summary>
@@ -473,6 +476,7 @@ namespace Dalvinia
             {
                 try
                 {
+                    _started.Wait();
                     ClearCurrentUser();
 
                     var result = DalviniaService.AnonymousLogin(email);

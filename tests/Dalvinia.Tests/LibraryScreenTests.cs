@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Text.RegularExpressions;
+using Microsoft.Data.Sqlite;
 using Xunit;
 
 namespace Dalvinia.Tests
@@ -141,18 +144,38 @@ namespace Dalvinia.Tests
 		[Fact]
 		public void AStoredLoginIsMigratedOnStart()
 		{
-			using (var app = new AppSession())
+			// A fresh install with the stored login, and a server as slow as a phone network, so the start's own
+			// sign-up is still on its way when the login begins.
+			using (var app = new AppSession("--latency", "300"))
 			{
-				var screen = app.Restart(() => DeviceProcess.StoreLogin(app.DataDir, "reader@example.com", "revise123"));
+				var screen = app.Restart(() => { Directory.Delete(app.DataDir, true); DeviceProcess.StoreLogin(app.DataDir, "reader@example.com", "revise123"); });
 				screen += Until(app, "Signed In");
 				Assert.Contains("analytics> Localytics SetCustomerId " + Reader, screen);
 				Assert.Contains("analytics> Localytics TagEvent Signed In", screen);
 				Assert.DoesNotContain("-- dialog", screen);
-				// The list loaded while the login cleared the store is loaded again.
+				// The list the login cleared from the store is loaded again.
 				Assert.Contains("[1] GCSE", app.Run("wait [1] GCSE"));
-				// The stored login is gone, so the next start does not sign in again.
-				Assert.DoesNotContain("Signed In", app.Restart() + app.Run("screen"));
+				// The store keeps the migrated user alone, and the next start is that user, with no sign-up or sign-in.
+				List<string> users = null;
+				screen = app.Restart(() => users = UsersWithAToken(app.DataDir)) + app.Run("wait [1] GCSE");
+				Assert.Equal(new[] { Reader }, users);
+				Assert.Contains("analytics> Localytics SetCustomerId " + Reader, screen);
+				Assert.DoesNotContain("Signed", screen);
 			}
+		}
+
+		private static List<string> UsersWithAToken(string dataDir)
+		{
+			var users = new List<string>();
+			using (var db = new SqliteConnection("Data Source=" + Path.Combine(dataDir, "Library", "dalvinia-v6.db") + ";Pooling=False"))
+			{
+				db.Open();
+				var query = db.CreateCommand();
+				query.CommandText = "SELECT Id FROM Users WHERE AuthenticationToken <> ''";
+				using (var reader = query.ExecuteReader())
+					while (reader.Read()) users.Add(reader.GetString(0));
+			}
+			return users;
 		}
 
 		[Fact]
