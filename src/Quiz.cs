@@ -23,42 +23,42 @@ namespace Dalvinia
             Above
         }
 
-        private Category mCategory;
-        private int mNumberOfQuestions;
+        private Category _category;
+        private int _numberOfQuestions;
 
-        private UserQuiz mUserQuiz;
-        private QuizAttempt mQuizAttempt;
+        private UserQuiz _userQuiz;
+        private QuizAttempt _quizAttempt;
         /// <summary>
         /// Kept in ObjectID order: the ids are random GUIDs, so this order is a shuffle that the
         /// store gives back unchanged after a restart.
         /// </summary>
-        private List<QuestionAttempt> mAttempts = new List<QuestionAttempt>();
+        private List<QuestionAttempt> _attempts = new List<QuestionAttempt>();
 
-        private int mCurrentIndex;
-        private bool mFinished;
+        private int _currentIndex;
+        private bool _finished;
         /// <summary>
         /// Set while the current question waits for an answer; only that time counts as taken.
         /// </summary>
-        private DateTime? mAskedSince;
+        private DateTime? _askedSince;
 
         public Quiz(Qualification qualification, Subject subject, Product product, Category category, int numberOfQuestions)
         {
             QuestionPack = product;
-            mCategory = category;
-            mNumberOfQuestions = numberOfQuestions;
+            _category = category;
+            _numberOfQuestions = numberOfQuestions;
         }
 
         private Quiz(UserQuiz userQuiz, Product product)
         {
-            mUserQuiz = userQuiz;
-            mQuizAttempt = userQuiz.QuizAttempts.SomeObject;
-            mAttempts = new List<QuestionAttempt>(userQuiz.QuestionAttempts);
-            mAttempts.Sort(ByObjectID);
+            _userQuiz = userQuiz;
+            _quizAttempt = userQuiz.QuizAttempts.SomeObject;
+            _attempts = new List<QuestionAttempt>(userQuiz.QuestionAttempts);
+            _attempts.Sort(ByObjectID);
             QuestionPack = product;
 
             // Resumes at the last question dealt with; the presenter then moves past it.
-            int done = mQuizAttempt.Questions;
-            mCurrentIndex = Math.Max(done - 1, 0);
+            int done = _quizAttempt.Questions;
+            _currentIndex = Math.Max(done - 1, 0);
             HasAnsweredCurrentQuestion = done > 0;
         }
 
@@ -116,19 +116,19 @@ namespace Dalvinia
 
         public Question CurrentQuestion
         {
-            get { return mCurrentIndex < mAttempts.Count ? mAttempts[mCurrentIndex].Question : null; }
+            get { return _currentIndex < _attempts.Count ? _attempts[_currentIndex].Question : null; }
         }
 
         public int CurrentQuestionIndex
         {
-            get { return mCurrentIndex; }
+            get { return _currentIndex; }
         }
 
         public bool HasAnsweredCurrentQuestion { get; private set; }
 
         public bool IsLastQuestion
         {
-            get { return mCurrentIndex >= mAttempts.Count - 1; }
+            get { return _currentIndex >= _attempts.Count - 1; }
         }
 
         /// <summary>
@@ -138,27 +138,27 @@ namespace Dalvinia
         public void Start()
         {
             List<Question> questions = new List<Question>();
-            if (mCategory != null)
-                AddQuestions(mCategory, questions);
+            if (_category != null)
+                AddQuestions(_category, questions);
             else
                 questions.AddRange(QuestionPack.Questions);
             questions.Random();
 
             ManagedObjectContext context = ManagedObjectContext.DefaultContext;
-            mUserQuiz = new UserQuiz(context)
+            _userQuiz = new UserQuiz(context)
             {
-                Title = mCategory != null ? mCategory.Title : QuestionPack.Title,
-                Category = mCategory
+                Title = _category != null ? _category.Title : QuestionPack.Title,
+                Category = _category
             };
-            mUserQuiz.SetValue(UserQuiz.Attributes.QuestionPackId, QuestionPack.Id);
-            mQuizAttempt = new QuizAttempt(context) { Quiz = mUserQuiz };
+            _userQuiz.SetValue(UserQuiz.Attributes.QuestionPackId, QuestionPack.Id);
+            _quizAttempt = new QuizAttempt(context) { Quiz = _userQuiz };
 
-            foreach (Question question in questions.Take(mNumberOfQuestions))
+            foreach (Question question in questions.Take(_numberOfQuestions))
             {
-                mAttempts.Add(new QuestionAttempt(context) { Question = question, Quiz = mUserQuiz });
+                _attempts.Add(new QuestionAttempt(context) { Question = question, Quiz = _userQuiz });
             }
-            mAttempts.Sort(ByObjectID);
-            mUserQuiz.TotalQuestions = mAttempts.Count;
+            _attempts.Sort(ByObjectID);
+            _userQuiz.TotalQuestions = _attempts.Count;
 
             context.Save();
             StartClock();
@@ -186,7 +186,7 @@ namespace Dalvinia
         /// </summary>
         public void Pause()
         {
-            if (mFinished) return;
+            if (_finished) return;
 
             StopClock();
             ManagedObjectContext.DefaultContext.Save();
@@ -208,13 +208,13 @@ namespace Dalvinia
         private void Deal(Answer answer)
         {
             StopClock();
-            mAttempts[mCurrentIndex].SelectedAnswer = answer;
+            _attempts[_currentIndex].SelectedAnswer = answer;
             HasAnsweredCurrentQuestion = true;
 
-            mQuizAttempt.Questions = mCurrentIndex + 1;
-            mQuizAttempt.Result = QuestionsAnsweredCorrectly;
-            mUserQuiz.Result = QuestionsAnsweredCorrectly;
-            mUserQuiz.QuestionsSkipped = QuestionsSkipped;
+            _quizAttempt.Questions = _currentIndex + 1;
+            _quizAttempt.Result = QuestionsAnsweredCorrectly;
+            _userQuiz.Result = QuestionsAnsweredCorrectly;
+            _userQuiz.QuestionsSkipped = QuestionsSkipped;
             ManagedObjectContext.DefaultContext.Save();
         }
 
@@ -223,9 +223,9 @@ namespace Dalvinia
         /// </summary>
         public bool NextQuestion()
         {
-            if (mCurrentIndex + 1 >= mAttempts.Count) return false;
+            if (_currentIndex + 1 >= _attempts.Count) return false;
 
-            mCurrentIndex++;
+            _currentIndex++;
             HasAnsweredCurrentQuestion = false;
             StartClock();
             return true;
@@ -235,17 +235,17 @@ namespace Dalvinia
         {
             if (!HasAnsweredCurrentQuestion && CurrentQuestion != null)
             {
-                mAskedSince = DateTime.UtcNow;
+                _askedSince = DateTime.UtcNow;
             }
         }
 
         private void StopClock()
         {
-            if (mAskedSince.HasValue)
+            if (_askedSince.HasValue)
             {
-                QuestionAttempt attempt = mAttempts[mCurrentIndex];
-                attempt.TimeTaken += (DateTime.UtcNow - mAskedSince.Value).TotalSeconds;
-                mAskedSince = null;
+                QuestionAttempt attempt = _attempts[_currentIndex];
+                attempt.TimeTaken += (DateTime.UtcNow - _askedSince.Value).TotalSeconds;
+                _askedSince = null;
             }
         }
 
@@ -256,7 +256,7 @@ namespace Dalvinia
         public void Finish()
         {
             StopClock();
-            mFinished = true;
+            _finished = true;
 
             List<UserQuiz> earlier = new List<UserQuiz>(QuestionPack.Quizzes);
             if (earlier.Count > 0)
@@ -267,20 +267,20 @@ namespace Dalvinia
                 PerformancePercentage = Math.Abs(difference);
             }
 
-            mUserQuiz.CreatedAt = DateTime.Now;
-            mUserQuiz.QuestionPack = QuestionPack;
+            _userQuiz.CreatedAt = DateTime.Now;
+            _userQuiz.QuestionPack = QuestionPack;
 
             if (QuestionPack.Rating == null)
             {
                 QuestionPack.Rating = new Rating();
             }
-            QuestionPack.Rating.OverallRating += mUserQuiz.QuizRating;
+            QuestionPack.Rating.OverallRating += _userQuiz.QuizRating;
             QuestionPack.Rating.TotalQuizzes++;
 
             ManagedObjectContext.DefaultContext.Save();
 
             Dictionary<Question, Answer> questionsAndAnswers = new Dictionary<Question, Answer>();
-            foreach (QuestionAttempt attempt in mAttempts)
+            foreach (QuestionAttempt attempt in _attempts)
             {
                 Answer answer = attempt.SelectedAnswer;
                 questionsAndAnswers[attempt.Question] = answer;
@@ -291,7 +291,7 @@ namespace Dalvinia
                     Dalvinia.ResetQuestionScore(attempt.Question);
             }
 
-            DalviniaService.CreateQuizWithQuestions(QuestionPack.Id, mUserQuiz.Title, questionsAndAnswers, QuestionsAnsweredCorrectly);
+            DalviniaService.CreateQuizWithQuestions(QuestionPack.Id, _userQuiz.Title, questionsAndAnswers, QuestionsAnsweredCorrectly);
         }
 
         #endregion
@@ -303,12 +303,12 @@ namespace Dalvinia
         /// </summary>
         private IEnumerable<QuestionAttempt> DealtWith
         {
-            get { return mAttempts.Take(mQuizAttempt != null ? mQuizAttempt.Questions : 0); }
+            get { return _attempts.Take(_quizAttempt != null ? _quizAttempt.Questions : 0); }
         }
 
         public int TotalQuestions
         {
-            get { return mAttempts.Count; }
+            get { return _attempts.Count; }
         }
 
         public int QuestionsAnsweredCorrectly
@@ -341,9 +341,9 @@ namespace Dalvinia
         {
             get
             {
-                double seconds = mAttempts.Sum(a => a.TimeTaken);
-                if (mAskedSince.HasValue)
-                    seconds += (DateTime.UtcNow - mAskedSince.Value).TotalSeconds;
+                double seconds = _attempts.Sum(a => a.TimeTaken);
+                if (_askedSince.HasValue)
+                    seconds += (DateTime.UtcNow - _askedSince.Value).TotalSeconds;
                 return TimeSpan.FromSeconds(seconds);
             }
         }

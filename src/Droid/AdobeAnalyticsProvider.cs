@@ -12,12 +12,12 @@ namespace Dalvinia.Droid
     {
         public static AdobeAnalyticsProvider Shared { get; } = new AdobeAnalyticsProvider();
 
-        bool _initialised;
+        bool mInitialised;
 
         public void Initialise(Activity activity)
         {
             Com.Adobe.Mobile.Config.SetContext(activity);
-            _initialised = true;
+            mInitialised = true;
 
             if (FlushEventPool != null)
                 FlushEventPool();
@@ -30,7 +30,7 @@ namespace Dalvinia.Droid
 
         public override bool CanSendEvent(Event anEvent)
         {
-            return _initialised;
+            return mInitialised;
         }
 
         public override void Send(Event anEvent)

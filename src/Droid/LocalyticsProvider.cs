@@ -12,12 +12,12 @@ namespace Dalvinia.Droid
     {
         public static LocalyticsProvider Shared { get; } = new LocalyticsProvider();
 
-        bool _initialised;
+        bool mInitialised;
 
         public void Initialise(Application application)
         {
             Localytics.AutoIntegrate(application);
-            _initialised = true;
+            mInitialised = true;
 
             if (FlushEventPool != null)
                 FlushEventPool();
@@ -30,7 +30,7 @@ namespace Dalvinia.Droid
 
         public override bool CanSendEvent(Event anEvent)
         {
-            return _initialised;
+            return mInitialised;
         }
 
         public override void Send(Event anEvent)

@@ -127,7 +127,7 @@ sealed class Device
 	private static View FirstList()
 	{
 		var lists = Host.VisibleViews(Host.Screen).Where(v => v is AbsListView || v is RecyclerView).ToList();
-		return lists.FirstOrDefault(v => !(v is AbsListView l) || Enumerable.Range(0, l.Count).Any(l.Adapter.IsEnabled)) ?? lists.FirstOrDefault();
+		return lists.FirstOrDefault(v => !(v is AbsListView l) || l.Adapter != null && Enumerable.Range(0, l.Count).Any(l.Adapter.IsEnabled)) ?? lists.FirstOrDefault();
 	}
 
 	private static string MenuText()

@@ -98,7 +98,9 @@ public static class DalviniaServer
             return Json(UserJson(c, account, NewToken(account)));
         }));
 
-        app.MapPost("/users/reset", () => Results.Ok());
+        app.MapPost("/users/reset", async Task<IResult> (HttpContext c) => Locked(c, await Body(c), (me, body) =>
+            Accounts.Any(a => a.Email != null && string.Equals(a.Email, (string)body["email"], StringComparison.OrdinalIgnoreCase))
+                ? Results.Ok() : Error(404, "Not Found", "no user with that email")));
 
         app.MapGet("/qualifications", (HttpContext c) =>
         {

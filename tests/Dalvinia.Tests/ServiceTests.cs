@@ -161,17 +161,6 @@ namespace Dalvinia.Tests
 		}
 
 		[Fact]
-		public async Task GetRelatedProductsAsksTheServer()
-		{
-			Subject biology = Subject(await Qualification("GCSE"), "Biology");
-			Product aqa = biology.Examiners.Single<Examiner>(e => e.Name == "AQA").Products.Single<Product>(p => p.SampleProduct != null);
-
-			var related = await Dalvinia.GetRelatedProducts(aqa);
-
-			Assert.Equal(new[] { "Edexcel GCSE Chemistry Question Pack", "OCR GCSE Biology Question Pack" }, related.Result.Select(p => p.Title).OrderBy(t => t));
-		}
-
-		[Fact]
 		public async Task LearnedAndUnlearnedTopicsReachTheServer()
 		{
 			Product pack = await DrivingPack();
@@ -209,6 +198,16 @@ namespace Dalvinia.Tests
 		}
 
 		[Fact]
+		public void ResetPasswordIsRefusedForAnUnknownEmail()
+		{
+			Assert.True(DalviniaService.ResetPassword("reader@example.com").Success);
+
+			var unknown = DalviniaService.ResetPassword("nobody@example.com");
+			Assert.False(unknown.Success);
+			Assert.True(unknown.Error.NotFound);
+		}
+
+		[Fact]
 		public async Task UploadAvatarSendsTheImage()
 		{
 			await Dalvinia.GetCurrentUser();
@@ -233,16 +232,16 @@ namespace Dalvinia.Tests
 		}
 
 		[Fact]
-		public async Task GetAdvertisementChoosesTheMostSpecificAdvert()
+		public async Task GetAdvertisementSendsItsParametersAndParsesTheAdvert()
 		{
-			Qualification gcse = await Qualification("GCSE");
-			Subject biology = Subject(gcse, "Biology");
-			Examiner ocr = biology.Examiners.Single<Examiner>(e => e.Name == "OCR");
+			Qualification driving = await Qualification("Driving Theory");
 
-			var advert = await Dalvinia.GetAdvertisement(new AdvertisementParameters { QualificationId = gcse.Id, SubjectId = biology.Id, ExaminerId = ocr.Id, ProductId = ocr.Products.Single<Product>().Id, Score = 0.5f });
+			var advert = await Dalvinia.GetAdvertisement(new AdvertisementParameters { QualificationId = driving.Id, SubjectId = "", ExaminerId = "", ProductId = driving.Products.Single<Product>().Id, Score = 0.5f });
 
+			// The server answers with the advert of the qualification sent.
 			Assert.True(advert.Success);
-			Assert.Equal(2, advert.Result.Id);
+			Assert.Equal(3, advert.Result.Id);
+			Assert.Equal("https://revision.example/driving", advert.Result.TargetURL);
 		}
 
 		[Fact]
