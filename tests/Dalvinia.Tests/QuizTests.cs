@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -164,15 +165,17 @@ namespace Dalvinia.Tests
 			ManagedObjectContext.DefaultContext.Save();
 
 			var quiz = new Quiz(null, null, product, null, 3);
+			var onScreen = Stopwatch.StartNew();
 			quiz.Start();
 			string first = quiz.CurrentQuestion.Id;
 			Thread.Sleep(100);
 			quiz.Pause();
+			onScreen.Stop();
 			Thread.Sleep(400);
 
 			// Only the time the question was on screen counts, not the time away.
 			quiz = ResumeAfterRestart();
-			Assert.InRange(quiz.TimeTaken.TotalSeconds, 0.1, 0.39);
+			Assert.InRange(quiz.TimeTaken, TimeSpan.FromSeconds(0.1), onScreen.Elapsed);
 			Assert.Equal(0, quiz.CurrentQuestionIndex);
 			Assert.Equal(first, quiz.CurrentQuestion.Id);
 			Assert.False(quiz.HasAnsweredCurrentQuestion);
