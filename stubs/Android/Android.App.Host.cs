@@ -105,6 +105,10 @@ namespace Android.App
 			return CurrentActivity;
 		}
 
+		/// <summary>The app's process ends on the device (its last activity finished, the user quit, or the input ended):
+		/// the Application's OnTerminate, as Android calls it in an emulated process.</summary>
+		public static void Terminate() { Application?.OnTerminate(); }
+
 		/// <summary>Ends the process: activities, dialogs, records and loaded preferences are dropped (files stay).</summary>
 		public static void Reset()
 		{

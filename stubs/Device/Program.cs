@@ -36,6 +36,7 @@ try
 		screen.WriteLine(device.Run(line));
 		screen.Flush();
 	}
+	Host.Terminate();
 	return 0;
 }
 catch (Exception e)
