@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.Threading.Tasks;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using Dalvinia.Data;
 using Dalvinia.Utils;
 using System.Net.Http;
 
@@ -176,6 +178,71 @@ namespace Dalvinia.Service
 			}
 		}
 
+		/// <summary>
+		/// This runtime marks neither NameValueCollection serializable, nor Type and the store's entities,
+		/// which the formatter describes even for the members a request leaves null.
+		/// </summary>
+		static SurrogateSelector Surrogates
+		{
+			get
+			{
+				var selector = new SurrogateSelector();
+				var context = new StreamingContext(StreamingContextStates.All);
+				selector.AddSurrogate(typeof(NameValueCollection), context, new NameValueCollectionSurrogate());
+				foreach (var type in new[] { typeof(Type), typeof(Category), typeof(Dictionary<Question, Answer>) })
+					selector.AddSurrogate(type, context, new EmptySurrogate());
+				return selector;
+			}
+		}
+
+		/// <summary>
+		/// Saves a NameValueCollection, which this runtime can neither save nor read back, as itself holding the
+		/// keys and the value Send reads for each; it reads back as a new collection of them.
+		/// </summary>
+		[Serializable]
+		sealed class NameValueCollectionSurrogate : ISerializationSurrogate, IObjectReference
+		{
+			string[] _keys, _values;
+
+			public void GetObjectData(object obj, SerializationInfo info, StreamingContext context)
+			{
+				var collection = (NameValueCollection)obj;
+				info.SetType(typeof(NameValueCollectionSurrogate));
+				info.AddValue("_keys", collection.AllKeys);
+				info.AddValue("_values", Array.ConvertAll(collection.AllKeys, key => collection[key]));
+			}
+
+			public object SetObjectData(object obj, SerializationInfo info, StreamingContext context, ISurrogateSelector selector)
+			{
+				// Not called: the file holds this type, not the collection.
+				return null;
+			}
+
+			public object GetRealObject(StreamingContext context)
+			{
+				var collection = new NameValueCollection();
+				for (int i = 0; i < _keys.Length; i++)
+					collection.Add(_keys[i], _values[i]);
+				return collection;
+			}
+		}
+
+		/// <summary>
+		/// Saves nothing and reads back a new empty object, for what a request holds but never sends: its Type
+		/// and a learned topic's Category (both null), and a quiz form's questions and answers (it sends their ids).
+		/// </summary>
+		sealed class EmptySurrogate : ISerializationSurrogate
+		{
+			public void GetObjectData(object obj, SerializationInfo info, StreamingContext context)
+			{
+			}
+
+			public object SetObjectData(object obj, SerializationInfo info, StreamingContext context, ISurrogateSelector selector)
+			{
+				return Activator.CreateInstance(obj.GetType());
+			}
+		}
+
         static void Serialize(List<ServiceRequest> requestPool, String filePath)
         {
 			// An empty pool removes the old file so stale requests are not reloaded next time.
@@ -183,7 +250,7 @@ namespace Dalvinia.Service
 			{
 				try
 				{
-					IFormatter formatter = new BinaryFormatter();
+					IFormatter formatter = new BinaryFormatter { SurrogateSelector = Surrogates };
 					using (Stream fileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write))
 					{
 						formatter.Serialize(fileStream, requestPool);
@@ -212,7 +279,7 @@ namespace Dalvinia.Service
 			{
 				try
 				{
-					IFormatter formatter = new BinaryFormatter();
+					IFormatter formatter = new BinaryFormatter { SurrogateSelector = Surrogates };
 					using (Stream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
 					{
 						requests = (List<ServiceRequest>)formatter.Deserialize(fileStream);

@@ -256,6 +256,11 @@ namespace Dalvinia.Tests
 			Thread.Sleep(1000);
 			_fixture.Server = ServerFixture.Start(_fixture.Url);
 
+			// Leaving the app saves the pool, and the next start's pool sends it.
+			Dalvinia.Suspend();
+			new RequestPool();
+			Eventually(() => IsLearnedOnServer(pack, topics[0]));
+
 			// The next queued request sends the pool from its front.
 			await Dalvinia.MarkCategoryAsLearned(topics[1]);
 			Eventually(() => IsLearnedOnServer(pack, topics[0]) && IsLearnedOnServer(pack, topics[1]));
