@@ -102,6 +102,8 @@ namespace Dalvinia.Service
                     // Only whether a token is present is logged, never its value.
                     Log.WriteLine(Log.Layer.AL, "Authentication Token: {0}", _authenticationToken != null ? "set" : "none");
                 }
+                // Sends what waited in the pool for a token.
+                _requestPool.Next();
             }
         }
 

@@ -119,8 +119,13 @@ namespace Dalvinia.Service
 			}
 		}
 
-        void Next()
+        internal void Next()
         {
+			// Requests wait for the user's token: those reloaded at start come before the stored user does,
+			// and the token's setter calls this again.
+			if (DalviniaService.AuthenticationToken == null)
+				return;
+
 			var request = Dequeue();
 
 			if (request != null)
