@@ -41,6 +41,12 @@ public static class DalviniaServer
         lock (Lock) return Accounts.Any(a => a.PushToken == token);
     }
 
+    /// <summary>Whether any user has this topic marked learned.</summary>
+    public static bool HoldsLearned(string categoryId)
+    {
+        lock (Lock) return Accounts.Any(a => a.Learned.ContainsKey(categoryId));
+    }
+
     static DalviniaServer()
     {
         foreach (var product in Products.Values)

@@ -56,6 +56,22 @@ namespace Dalvinia.Tests
 		}
 
 		[Fact]
+		public void ATopicMarkedLearnedOfflineReachesTheServerWhenTheAppIsOpenedAgain()
+		{
+			const string Organisation = "000000a5-0000-4000-8000-000000000020";
+			using (var app = new AppSession())
+			{
+				OpenBiologyPack(app);
+				app.ServerDown(() => Assert.Contains("(the app has finished)", app.Run("swipe right 2", "tap Mark as learned", "back", "back", "back")));
+				Assert.False(DalviniaServer.HoldsLearned(Organisation));
+
+				app.Restart();
+				for (int i = 0; i < 40 && !DalviniaServer.HoldsLearned(Organisation); i++) app.Run("screen");
+				Assert.True(DalviniaServer.HoldsLearned(Organisation));
+			}
+		}
+
+		[Fact]
 		public void ProgressShowsTheQuizFiguresAndOpensTheHistory()
 		{
 			using (var app = new AppSession())

@@ -252,12 +252,11 @@ namespace Dalvinia.Tests
 
 			await _fixture.Server.StopAsync();
 			await Dalvinia.MarkCategoryAsLearned(topics[0]);
-			// The request fails and goes back into the pool.
-			Thread.Sleep(1000);
+			// The request fails and goes back into the pool, which leaving the app saves.
+			Eventually(() => { Dalvinia.Suspend(); return File.Exists(Path.Combine(Path.GetTempPath(), "RequestPool")); });
 			_fixture.Server = ServerFixture.Start(_fixture.Url);
 
-			// Leaving the app saves the pool, and the next start's pool sends it.
-			Dalvinia.Suspend();
+			// The next start's pool sends it.
 			new RequestPool();
 			Eventually(() => IsLearnedOnServer(pack, topics[0]));
 
