@@ -100,7 +100,8 @@ namespace Dalvinia.Tests
 		{
 			using (var app = AtGcse())
 			{
-				app.Run("tap English Literature");
+				// The subject comes first once its one product downloads.
+				app.Run("tap English Literature", "wait [0] English Literature");
 				Assert.Contains("[0] English Literature\n", app.Settle());
 				Assert.Contains("[0] Delete", app.Run("swipe left 0"));
 				Assert.Contains("[0] English Literature\n", app.Run("swipe right 0"));
