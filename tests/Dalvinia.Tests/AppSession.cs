@@ -43,6 +43,14 @@ namespace Dalvinia.Tests
 			return screen;
 		}
 
+		/// <summary>Looks again until text has shown since seen (screens already printed); returns seen and the screens
+		/// after it.</summary>
+		public string Until(string text, string seen = "")
+		{
+			for (int i = 0; i < 40 && !seen.Contains(text); i++) seen += Run("screen");
+			return seen;
+		}
+
 		/// <summary>Stops the server, runs whileDown, and starts it again at the same address; its users and their
 		/// state stay, as the server keeps them in its statics.</summary>
 		public void ServerDown(Action whileDown)
@@ -50,8 +58,7 @@ namespace Dalvinia.Tests
 			string url = Server.Urls.First();
 			Server.StopAsync().Wait();
 			whileDown();
-			Server = DalviniaServer.Create(new[] { "--urls", url });
-			Server.StartAsync().Wait();
+			Server = ServerFixture.Start(url);
 		}
 
 		/// <summary>Ends the app process and starts it again on the same files, as a user reopening it;

@@ -23,14 +23,6 @@ namespace Dalvinia.Tests
 			return app;
 		}
 
-
-		private static string Until(AppSession app, string text)
-		{
-			string seen = "";
-			for (int i = 0; i < 40 && !seen.Contains(text); i++) seen += app.Run("screen");
-			return seen;
-		}
-
 		[Fact]
 		public void PickingAQualificationShowsItsSubjects()
 		{
@@ -69,8 +61,7 @@ namespace Dalvinia.Tests
 				Assert.Contains("== MainActivity \"Products\"", screen);
 				Assert.Contains("[1] AQA GCSE Biology Sample", screen);
 
-				var downloaded = app.Run("tap AQA GCSE Biology Question Pack");
-				for (int i = 0; i < 40 && !downloaded.Contains("TagEvent Product Downloaded"); i++) downloaded += app.Run("screen");
+				var downloaded = app.Until("TagEvent Product Downloaded", app.Run("tap AQA GCSE Biology Question Pack"));
 				Assert.Contains("== MainActivity \"GCSE\"", app.Settle());
 				Assert.Single(Regex.Matches(downloaded + app.Run("screen"), "Localytics TagEvent Product Downloaded"));
 				app.Run("tap Biology");
@@ -150,7 +141,7 @@ namespace Dalvinia.Tests
 			using (var app = new AppSession("--latency", "300"))
 			{
 				var screen = app.Restart(() => { Directory.Delete(app.DataDir, true); DeviceProcess.StoreLogin(app.DataDir, "reader@example.com", "revise123"); });
-				screen += Until(app, "Signed In");
+				screen += app.Until("Signed In");
 				Assert.Contains("analytics> Localytics SetCustomerId " + Reader, screen);
 				Assert.Contains("analytics> Localytics TagEvent Signed In", screen);
 				Assert.DoesNotContain("-- dialog", screen);

@@ -22,10 +22,15 @@ namespace Dalvinia.Tests
 		static AppSession AtPack()
 		{
 			var app = new AppSession();
+			OpenThePack(app);
+			return app;
+		}
+
+		static void OpenThePack(AppSession app)
+		{
 			app.Run("wait GCSE", "tap GCSE", "wait Biology", "tap Biology", "tap AQA", "tap AQA GCSE Biology Question Pack");
 			app.Settle();
 			app.Run("tap Biology", "wait Start quiz");
-			return app;
 		}
 
 		/// <summary>Taps each topic (or "Start quiz") in turn as it shows; returns the first question.</summary>
@@ -166,11 +171,8 @@ namespace Dalvinia.Tests
 
 		static void SignInAndOpenThePack(AppSession app, Action whileStopped = null)
 		{
-			var screen = app.Restart(() => { whileStopped?.Invoke(); DeviceProcess.StoreLogin(app.DataDir, "reader@example.com", "revise123"); });
-			for (int i = 0; i < 40 && !screen.Contains("TagEvent Signed In"); i++) screen += app.Run("screen");
-			app.Run("wait GCSE", "tap GCSE", "wait Biology", "tap Biology", "tap AQA", "tap AQA GCSE Biology Question Pack");
-			app.Settle();
-			app.Run("tap Biology", "wait Start quiz");
+			app.Until("TagEvent Signed In", app.Restart(() => { whileStopped?.Invoke(); DeviceProcess.StoreLogin(app.DataDir, "reader@example.com", "revise123"); }));
+			OpenThePack(app);
 		}
 
 		[Fact]

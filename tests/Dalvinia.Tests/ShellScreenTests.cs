@@ -33,8 +33,7 @@ namespace Dalvinia.Tests
 			using (var app = new AppSession())
 			{
 				// The anonymous user is signed up before the qualification is picked.
-				string seen = app.Output;
-				for (int i = 0; i < 40 && !seen.Contains("Signed Up"); i++) seen += app.Run("screen");
+				app.Until("Signed Up", app.Output);
 				app.Run("tap GCSE");
 				app.Run("menu home");
 				Assert.StartsWith("== MainActivity \"Quiz settings\"", app.Run("tap Quiz settings"));
