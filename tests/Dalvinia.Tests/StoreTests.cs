@@ -63,6 +63,13 @@ namespace Dalvinia.Tests
 
 			var books = CompoundPredicate<Product>.And(Predicate<Product, string>.Equal("Type", "book"), Predicate<Product, string>.NotEqual("Title", "Biology"));
 			Assert.Equal(new[] { "p2" }, Fetch(fresh, books).Select(p => p.Id));
+
+			var notBiology = CompoundPredicate<Product>.And(Predicate<Product, string>.NotEqual("Id", "p1"),
+				CompoundPredicate<Product>.Or(Predicate<Product, string>.Equal("Type", "question_pack"), Predicate<Product, string>.Equal("Title", "Biology")));
+			Assert.Equal(new[] { "p3" }, Fetch(fresh, notBiology).Select(p => p.Id));
+
+			var biologyOrPhysics = CompoundPredicate<Product>.Or(Predicate<Product, string>.Equal("Title", "Biology"), Predicate<Product, string>.Equal("Title", "Physics"));
+			Assert.Equal(new[] { "p1", "p3" }, Fetch(fresh, biologyOrPhysics).Select(p => p.Id).OrderBy(id => id));
 		}
 
 		[Fact]

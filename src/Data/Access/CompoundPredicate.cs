@@ -99,8 +99,8 @@ namespace Dalvinia.Data.Access
 		{
 			get
 			{
-				// Children are not wrapped in parentheses, so nesting an OR inside an AND relies
-				// on SQL precedence; for example "a AND b OR c" is read as "(a AND b) OR c".
+				// Each child is wrapped in parentheses, so an OR nested inside an AND keeps its
+				// grouping; for example " (a) AND ( (b) OR (c))".
 				var s = "";
 
 				foreach( var p in Predicates )
@@ -108,7 +108,7 @@ namespace Dalvinia.Data.Access
 					var op = "";
 
 					// The joining operator is added only after the first term; the output carries
-					// a leading space, as in " x IS @x AND y > @y".
+					// a leading space, as in " (x IS @p1) AND (y > @p2)".
 					if( string.IsNullOrEmpty( s ) == false )
 					{
 						if( Operator == CompoundPredicateOperator.And )
@@ -121,7 +121,7 @@ namespace Dalvinia.Data.Access
 						}
 					}
 
-					s += string.Format( " {0}{1}", op, p.SQLEquivalent );
+					s += string.Format( " {0}({1})", op, p.SQLEquivalent );
 				}
 
 				return s;

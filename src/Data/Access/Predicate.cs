@@ -62,7 +62,11 @@ namespace Dalvinia.Data.Access
 			Property = property;
 			Operator = predicateOperator;
 			Value = value;
+			// Numbered per predicate, so two predicates on one property in a compound bind apart.
+			ParameterName = string.Format( "@p{0}", System.Threading.Interlocked.Increment( ref _parameterCount ) );
 		}
+
+		static int _parameterCount;
 
 		public ManagedProperty Property
 		{
@@ -108,10 +112,10 @@ namespace Dalvinia.Data.Access
 				var v = managedObject.GetValue<Tv>( Property );
 
 				// Values that don't implement IComparable, null among them, never satisfy an
-				// ordering comparison.
+				// ordering comparison, nor does a null Value, as with "> NULL" in SQL.
 				var comparable = v as IComparable;
 
-				if( comparable != null )
+				if( comparable != null && Value != null )
 				{
 					return comparable.CompareTo( Value ) > 0;
 				}
@@ -136,8 +140,8 @@ namespace Dalvinia.Data.Access
 		}
 
 		/// <summary>
-		/// The parameter name is derived from the property name, so two predicates on one property
-		/// inside a compound would add the same parameter name twice.
+		/// The parameter name is ParameterName, unique to this predicate, so predicates on one
+		/// property inside a compound do not clash.
 		/// </summary>
 		public void BindParameters( SqliteCommand command )
 		{
@@ -145,7 +149,7 @@ namespace Dalvinia.Data.Access
 			// IS NULL instead of a parameter.
 			if( Value != null )				
 			{
-				command.Parameters.Add( new SqliteParameter( string.Format( "@{0}", Property.Name ), Value ) );
+				command.Parameters.Add( new SqliteParameter( ParameterName, Value ) );
 			}
 		}
 
@@ -163,7 +167,7 @@ namespace Dalvinia.Data.Access
 					{
 						// IS rather than = makes the clause true when both sides are NULL, which
 						// agrees with Evaluate.
-						return string.Format( "{0} IS @{1}", Property.Name, Property.Name );		
+						return string.Format( "{0} IS {1}", Property.Name, ParameterName );		
 					}
 				}
 				else if( Operator == PredicateOperator.NotEqual )
@@ -174,7 +178,7 @@ namespace Dalvinia.Data.Access
 					}
 					else
 					{
-						return string.Format( "{0} IS NOT @{1}", Property.Name, Property.Name );		
+						return string.Format( "{0} IS NOT {1}", Property.Name, ParameterName );		
 					}
 				}
 				else if( Operator == PredicateOperator.GreaterThan )
@@ -187,7 +191,7 @@ namespace Dalvinia.Data.Access
 					}
 					else
 					{
-						return string.Format( "{0} > @{1}", Property.Name, Property.Name );	
+						return string.Format( "{0} > {1}", Property.Name, ParameterName );	
 					}					
 				}
 				else if( Operator == PredicateOperator.LessThan )
@@ -198,7 +202,7 @@ namespace Dalvinia.Data.Access
 					}
 					else
 					{
-						return string.Format( "{0} < @{1}", Property.Name, Property.Name );	
+						return string.Format( "{0} < {1}", Property.Name, ParameterName );	
 					}										
 				}
 
