@@ -60,6 +60,7 @@ namespace Dalvinia.Tests
 			Product biology = Fetch(fresh, Predicate<Product, string>.Equal("Id", "p1")).Single();
 			Assert.Equal("Biology", biology.Title);
 			Assert.Equal(created, biology.CreatedAt);
+			Assert.Equal("Biology", new ManagedObjectContext(_store).FetchObjectWithID<Product>(biology.ObjectID).Title);
 
 			var books = CompoundPredicate<Product>.And(Predicate<Product, string>.Equal("Type", "book"), Predicate<Product, string>.NotEqual("Title", "Biology"));
 			Assert.Equal(new[] { "p2" }, Fetch(fresh, books).Select(p => p.Id));

@@ -259,7 +259,8 @@ namespace Dalvinia.Data.Access
 			lock(PersistentStore.PersistanceLock) {
 				var result = FetchedObjectWithID<T>(objectID);
 				if (result == null) {
-					var objs = ExecuteRequest(new FetchRequest<T>(this) { Predicate = Predicate<T, string>.Equal("ObjectID", objectID) });
+					// ObjectID is the key column, not a managed property, so Equal could not look it up by name.
+					var objs = ExecuteRequest(new FetchRequest<T>(this) { Predicate = new Predicate<T, string>(new ManagedProperty("ObjectID"), PredicateOperator.Equal, objectID) });
 					result = objs.FirstOrDefault();
 				}
 				return result;
