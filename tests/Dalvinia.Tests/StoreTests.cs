@@ -74,6 +74,19 @@ namespace Dalvinia.Tests
 		}
 
 		[Fact]
+		public void AStoreWithATwoPartVersionIsUpgradedWithItsData()
+		{
+			string directory = Path.Combine(_directory, "two-part");
+			Directory.CreateDirectory(directory);
+			var context = new ManagedObjectContext(new SQLitePersistentStore(Entities, directory, "dalvinia", "v6.1", new PersistentStoreMigration[0]));
+			new Product(context) { Id = "p1" };
+			context.Save();
+
+			var upgraded = new SQLitePersistentStore(Entities, directory, "dalvinia", "v7", new[] { new PersistentStoreMigration("v6.1", "v7", provider => { }) });
+			Assert.Equal(new[] { "p1" }, Fetch<Product>(new ManagedObjectContext(upgraded)).Select(p => p.Id));
+		}
+
+		[Fact]
 		public void ToManyRelationshipIsStoredWithItsInverse()
 		{
 			var context = new ManagedObjectContext(_store);

@@ -357,11 +357,12 @@ namespace Dalvinia.Data.Store {
                             transaction.Commit();
                         }
 
-                        // Cleared once all commands have run. If the request throws, entries from
-                        // a partial build can remain in the list.
+                        // Cleared once all commands have run, and also when the request throws,
+                        // so entries from a partial build do not block later deletes.
                         _deletingObjects.Clear();
                     }
                     catch (System.Exception ex) {
+                        _deletingObjects.Clear();
                         throw new PersistentStoreException("Failed to execute delete request", ex);
                     }
                 }
@@ -918,12 +919,12 @@ namespace Dalvinia.Data.Store {
         }
 
         /// <summary>
-        /// The version is the text between the first '-' and the first '.'. For example,
-        /// "Store-3.db" gives "3". Any parse failure gives null.
+        /// The version is the text between the first '-' and the ".db" extension. For example,
+        /// "Store-3.db" gives "3" and "Store-3.1.db" gives "3.1". Any parse failure gives null.
         /// </summary>
         protected string VersionForDatabase(string path) {
             try {
-                return Path.GetFileName(path).Split('.')[0].Split('-')[1];
+                return Path.GetFileNameWithoutExtension(path).Split('-')[1];
             }
             catch (System.Exception) {
                 // Failed
@@ -957,9 +958,13 @@ namespace Dalvinia.Data.Store {
                             if (migration != null) {
                                 try {
                                     // The provider works on the file for the old version. The
-                                    // rename only happens when PerformMigration returns true.
+                                    // rename only happens when PerformMigration returns true;
+                                    // false stops the migrations with a MigrationException.
                                     if (migration.PerformMigration(new SQLMigrationProvider(DatabasePathForVersion(ExistingVersion)))) {
                                         File.Move(DatabasePathForVersion(ExistingVersion), DatabasePathForVersion(migration.ToVersion));
+                                    }
+                                    else {
+                                        throw new MigrationException("Migration reported failure");
                                     }
                                 }
                                 catch (System.Exception ex) {
