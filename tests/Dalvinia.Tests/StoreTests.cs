@@ -103,6 +103,49 @@ namespace Dalvinia.Tests
 		}
 
 		[Fact]
+		public void DiscardedRelationshipChangesLeaveBothSidesAsStored()
+		{
+			var context = new ManagedObjectContext(_store);
+			var question = new Question(context) { Id = "q1" };
+			question.Answers.Add(new Answer(context) { Id = "a1" });
+			question.Answers.Add(new Answer(context) { Id = "a2" });
+			context.Save();
+
+			var editing = new ManagedObjectContext(_store);
+			Question stored = Fetch<Question>(editing).Single();
+			Answer[] answers = Fetch<Answer>(editing).OrderBy(a => a.Id).ToArray();
+			var added = new Answer(editing) { Id = "a3" };
+			stored.Answers.Remove(answers[0]);
+			stored.Answers.Remove(answers[1]);
+			stored.Answers.Add(answers[1]);
+			stored.Answers.Add(added);
+			stored.Answers.Remove(added);
+			stored.DiscardChanges();
+
+			Assert.Equal(new[] { "a1", "a2" }, new System.Collections.Generic.List<Answer>(stored.Answers).Select(a => a.Id).OrderBy(id => id));
+			Assert.All(answers, a => Assert.Same(stored, a.Question));
+			Assert.Null(added.Question);
+		}
+
+		[Fact]
+		public void AnAnswerMovedToAnotherQuestionAndBackKeepsItsQuestion()
+		{
+			var context = new ManagedObjectContext(_store);
+			new Answer(context) { Id = "a1", Question = new Question(context) { Id = "q1" } };
+			new Question(context) { Id = "q2" };
+			context.Save();
+
+			var editing = new ManagedObjectContext(_store);
+			Answer stored = Fetch<Answer>(editing).Single();
+			Question first = stored.Question;
+			stored.Question = Fetch(editing, Predicate<Question, string>.Equal("Id", "q2")).Single();
+			stored.Question = first;
+			editing.Save();
+
+			Assert.Equal("q1", Fetch<Answer>(new ManagedObjectContext(_store)).Single().Question.Id);
+		}
+
+		[Fact]
 		public void DeleteCascadesToAnswersAndNullifiesTheProduct()
 		{
 			var context = new ManagedObjectContext(_store);

@@ -41,8 +41,8 @@ namespace Dalvinia.Data.Store
         public string AttributeName { get; protected set; }
         public IManagedObject Owner {get; protected set; }
         /// <summary>
-        /// Dirty whenever anything was inserted or removed since the last persist or discard, even
-        /// if the two cancel out.
+        /// Dirty whenever an insert or removal is pending since the last persist or discard; an
+        /// insert and a removal of the same object cancel out.
         /// </summary>
         public bool HasChanges { get { return InsertedObjectsList.Count > 0 || RemovedObjectsList.Count > 0; } }
 
@@ -135,11 +135,12 @@ namespace Dalvinia.Data.Store
             }
             InsertedObjectsList.Clear ();
 
-            // Only the inverse's pending-removal entry is dropped; Owner is not put back into the
-            // inverse's ObjectsList here.
+            // Undoes pending removals on both sides: the inverse's pending-removal entry is
+            // dropped and Owner is put back into the inverse's current list.
             foreach (var item in RemovedObjectsList) {
                 var inverseCol = item.GetCollectionForRelationship (InverseRelationship);
                 inverseCol.RemovedObjectsList.Remove (Owner);
+                inverseCol.ObjectsList.Add (Owner);
 
                 item.DidAddToRelationship (Owner, Relationship);
             }
@@ -183,14 +184,14 @@ namespace Dalvinia.Data.Store
 
         /// <summary>
         /// Adding an object that is already present does nothing. Re-adding a removed object
-        /// cancels its pending removal, though it is also recorded as inserted.
+        /// cancels its pending removal and is not recorded as inserted.
         /// </summary>
         void AddObject (IManagedObject item)
         {
             if (item != null) {
                 if (!ObjectsList.Contains (item)) {
-                    InsertedObjectsList.Add (item);
-                    RemovedObjectsList.Remove (item);
+                    if (!RemovedObjectsList.Remove (item))
+                        InsertedObjectsList.Add (item);
                     ObjectsList.Add (item);
 
                     Owner.CollectionDidEnterDirtyState(this);
@@ -200,10 +201,11 @@ namespace Dalvinia.Data.Store
 
         bool RemoveObject(IManagedObject item)
         {
-            // Short-circuits: InsertedObjectsList is searched only when the item is not in
-            // ObjectsList.
-            if ((ObjectsList.Remove (item) || InsertedObjectsList.Remove (item))) {
-                RemovedObjectsList.Add(item);
+            // Removing a pending insert only cancels it; an object that was stored is recorded
+            // as removed.
+            if (ObjectsList.Remove (item)) {
+                if (!InsertedObjectsList.Remove (item))
+                    RemovedObjectsList.Add(item);
                 Owner.CollectionDidEnterDirtyState(this);
                 return true;
             }
@@ -241,21 +243,13 @@ namespace Dalvinia.Data.Store
 
         public void Clear ()
         {
-            // Originals and pending inserts are both marked removed; an object that was both
-            // original and inserted is listed twice.
-            RemovedObjectsList.AddRange (OriginalObjects);
-            RemovedObjectsList.AddRange (InsertedObjects);
-
-            InsertedObjectsList.Clear ();
-            ObjectsList.Clear ();
-
-            // Each former member drops Owner from its inverse collection and records a removal
-            // there.
-            foreach(var item in RemovedObjectsList) {
+            // Each current member is removed as Remove does: a pending insert is cancelled and a
+            // stored object is marked removed, on this side and in its inverse collection.
+            foreach(var item in new List<IManagedObject> (ObjectsList)) {
                 var inverseCol = item.GetCollectionForRelationship (InverseRelationship);
 
-                inverseCol.RemovedObjectsList.Add(Owner);
-                inverseCol.ObjectsList.Remove (Owner);
+                RemoveObject (item);
+                inverseCol.RemoveObject (Owner);
 
                 item.DidRemoveFromRelationship (Owner, Relationship);
             }
