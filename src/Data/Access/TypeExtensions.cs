@@ -14,9 +14,9 @@ namespace Dalvinia.Data.Access
 		public static T GetEntityAttribute<T>(this Type type, string attributeName) where T : global::Dalvinia.Data.Store.ManagedAttribute
 		{
 			if (_cachedAttributes.ContainsKey(type)) {
-				if (_cachedAttributes[type].ContainsKey(attributeName)) {
-					// The cache is shared across attribute types, so asking with another T for a
-					// cached name can throw an InvalidCastException.
+				if (_cachedAttributes[type].ContainsKey(attributeName) && _cachedAttributes[type][attributeName] is T) {
+					// The cache is shared across attribute types, so an entry of another type is
+					// passed over and the properties are scanned for a T.
 					return (T)_cachedAttributes[type][attributeName];
 				}
 			}
