@@ -173,9 +173,10 @@ namespace Dalvinia.Tests
 			onScreen.Stop();
 			Thread.Sleep(400);
 
-			// Only the time the question was on screen counts, not the time away.
+			// Only the time the question was on screen counts, not the time away; the clock runs again from Resume.
+			var back = Stopwatch.StartNew();
 			quiz = ResumeAfterRestart();
-			Assert.InRange(quiz.TimeTaken, TimeSpan.FromSeconds(0.1), onScreen.Elapsed);
+			Assert.InRange(quiz.TimeTaken, TimeSpan.FromSeconds(0.1), onScreen.Elapsed + back.Elapsed);
 			Assert.Equal(0, quiz.CurrentQuestionIndex);
 			Assert.Equal(first, quiz.CurrentQuestion.Id);
 			Assert.False(quiz.HasAnsweredCurrentQuestion);
