@@ -18,8 +18,8 @@ namespace Dalvinia.Droid
   public static class AndroidExtensions
   {
     /// <summary>
-    /// Pops the given number of entries by going back to the entry named for the target depth. With
-    /// 5 entries and 2 steps it returns to "fragment_3"; when no entry is left above index 0,
+    /// Pops the given number of entries by going back to the entry at the target depth. With
+    /// 5 entries and 2 steps it returns to the third entry; when no entry is left above index 0,
     /// everything is popped.
     /// </summary>
     public static void PopBackStackBy(this FragmentManager fm, int steps)
@@ -27,16 +27,17 @@ namespace Dalvinia.Droid
       if (steps > 0) {
         var index = fm.BackStackEntryCount - steps;
         if (index > 0) {
-          fm.PopBackStack("fragment_" + index, 0);
+          fm.PopBackStack(fm.GetBackStackEntryAt(index - 1).Id, 0);
         } else {
-          fm.PopBackStack(null, 0);
+          fm.PopBackStack(null, FragmentManager.PopBackStackInclusive);
         }
       }
     }
 
     public static void AddToBackStackEx(this FragmentTransaction trans, FragmentManager fm)
     {
-      // Names each entry by its 1-based depth after adding, which PopBackStackBy relies on.
+      // Names each entry by its 1-based depth after adding; a pop still pending when the entry is
+      // added is not counted, so PopBackStackBy goes by the entry's id instead.
       var index = fm.BackStackEntryCount + 1;
       trans.AddToBackStack("fragment_" + index);
     }

@@ -209,6 +209,25 @@ namespace Android.Support.V4.App
 		public void PopBackStack() { Enqueue(() => PopState(null, 0)); }
 		public void PopBackStack(string name, int flags) { Enqueue(() => PopState(name, flags)); }
 
+		/// <summary>Pops the entries above the one with this id (that one too with PopBackStackInclusive); an id
+		/// not on the stack pops nothing.</summary>
+		public void PopBackStack(int id, int flags)
+		{
+			Enqueue(() =>
+			{
+				int index = mBackStack.FindIndex(t => t.Id == id);
+				if (index < 0) return;
+				if ((flags & PopBackStackInclusive) != 0) index--;
+				for (int i = mBackStack.Count - 1; i > index; i--)
+				{
+					var t = mBackStack[i];
+					mBackStack.RemoveAt(i);
+					Undo(t);
+				}
+				MoveAll();
+			});
+		}
+
 		public bool PopBackStackImmediate()
 		{
 			ExecutePendingTransactions();

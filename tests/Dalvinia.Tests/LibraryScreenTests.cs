@@ -130,6 +130,11 @@ namespace Dalvinia.Tests
 				app.Run("tap Free");
 				Assert.Contains("[0] AQA GCSE Biology Question Pack | J. Hartley | Northgate Education\n", app.Settle());
 				Assert.Contains("== MainActivity \"OCR GCSE Biology Question Pack\"", app.Run("item 2"));
+
+				// Back from the results of a quiz on a book opened from the shelf goes to that book.
+				app.Run("wait Start quiz", "tap Start quiz", "wait [0] 1 |");
+				for (int i = 0; i < 3; i++) app.Run("tap Skip", "tap Next");
+				Assert.StartsWith("== MainActivity \"OCR GCSE Biology Question Pack\"", app.Run("tap Skip", "tap Finish", "back"));
 			}
 		}
 
