@@ -75,7 +75,10 @@ namespace Dalvinia.Droid
 
         private View GetHeader(ViewGroup parent)
         {
-            return mInflater.Inflate(Resource.Layout.drawer_header, parent, false);
+            var view = mInflater.Inflate(Resource.Layout.drawer_header, parent, false);
+            var arrowView = view.FindViewById<ImageView>(Resource.Id.arrowView);
+            arrowView.SetClick((s, e) => OnArrowClick(arrowView));
+            return view;
         }
 
         private View GetSubMenus(ViewGroup parent)

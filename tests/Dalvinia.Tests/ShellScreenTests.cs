@@ -34,8 +34,11 @@ namespace Dalvinia.Tests
 			{
 				// The anonymous user is signed up before the qualification is picked.
 				app.Until("Signed Up", app.Output);
-				app.Run("tap GCSE");
+				app.Run("wait GCSE", "tap GCSE");
+				// The header's arrow folds the menus away and back.
 				app.Run("menu home");
+				Assert.DoesNotContain("Quiz settings", app.Run("tap arrowView"));
+				Assert.Contains("Quiz settings", app.Run("tap arrowView"));
 				Assert.StartsWith("== MainActivity \"Quiz settings\"", app.Run("tap Quiz settings"));
 				app.Run("menu home");
 				var library = app.Run("tap Library");
