@@ -29,7 +29,8 @@ namespace Dalvinia.Droid
 
 		public void Attach(View rootView)
 		{
-			if (rootView == null)
+			// A fragment the system recreated was never given its examiners.
+			if (rootView == null || mData == null)
 				return;
 
 			mListView = rootView.FindViewById<ListView>(Resource.Id.list_view);

@@ -27,8 +27,9 @@ namespace Dalvinia.Droid
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle state)
         {
-            // PageItem is used here without a null check, so the null-conditional on the next line
-            // only protects against a missing presenter.
+            // A page the child fragment manager restored was never given its PageItem, so it shows
+            // nothing.
+            if (PageItem == null) return null;
             View v = inflater.Inflate(PageItem.Layout, container, false);
 
             PageItem?.Presenter?.Attach(v);
@@ -38,8 +39,7 @@ namespace Dalvinia.Droid
 
         public override void OnDestroyView()
         {
-            // Unlike OnCreateView, this assumes both PageItem and Presenter are set.
-            PageItem.Presenter.Detach();
+            PageItem?.Presenter?.Detach();
             base.OnDestroyView();
         }
     }

@@ -142,14 +142,22 @@ namespace Dalvinia.Droid
       item.IsUpdating = true;
       mAdapter.SetTopicLearnt(item, !wasLearnt);
 
-      if (wasLearnt)
+      try
       {
-        await Dalvinia.MarkCategoryAsUnlearned(item.Category);
-        OnTopicLearntUpdated(item);
+        if (wasLearnt)
+        {
+          await Dalvinia.MarkCategoryAsUnlearned(item.Category);
+          OnTopicLearntUpdated(item);
+        }
+        else
+        {
+          await Dalvinia.MarkCategoryAsLearned(item.Category);
+          OnTopicLearntUpdated(item);
+        }
       }
-      else
+      catch (Exception e)
       {
-        await Dalvinia.MarkCategoryAsLearned(item.Category);
+        Debugger.E("Marking the topic failed. ", e);
         OnTopicLearntUpdated(item);
       }
     }

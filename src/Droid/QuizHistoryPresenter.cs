@@ -22,6 +22,7 @@ namespace Dalvinia.Droid
         public void ShowQuizHistory(NavigationData data, Product product)
         {
             mProduct = product;
+            if (mListView != null) ShowQuizHistory();
         }
 
         public void Attach(View rootView)

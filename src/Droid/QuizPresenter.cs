@@ -343,9 +343,8 @@ namespace Dalvinia.Droid
             //answers
             List<Data.Answer> randomisedAnswers = new List<Data.Answer>(mQuiz.CurrentQuestion.Answers);
             randomisedAnswers.Random();
-            // Add throws if the question already has an entry, so each question must be shown only
-            // once per map.
-            mRandomisedAnswers.Add(mQuiz.CurrentQuestion, randomisedAnswers);//save random answers
+            // A question shown again (a resume after re-attach) takes the new order it is shown in.
+            mRandomisedAnswers[mQuiz.CurrentQuestion] = randomisedAnswers;//save random answers
             int index = 0;
             foreach (Data.Answer answer in randomisedAnswers)
             {

@@ -27,8 +27,8 @@ namespace Dalvinia.Droid
         }
 
         /// <summary>
-        /// Must be called before Attach, because Attach and everything after it read mQuiz and
-        /// mData without null checks.
+        /// Must be called before Attach; without it (a fragment the system recreated) Attach shows
+        /// nothing.
         /// </summary>
         public void ShowQuizResults(NavigationData data, Quiz quiz, Dictionary<Question, List<Answer>> ransomisedAnswers)
         {
@@ -39,6 +39,7 @@ namespace Dalvinia.Droid
 
         public void Attach(View rootView)
         {
+            if (mQuiz == null) return;
 			global::Dalvinia.Analytics.DalviniaAnalytics.Track(new global::Dalvinia.Analytics.QuizResultsScreenEvent(mQuiz.QuestionPack));
 			mListView = rootView.FindViewById<ListView>(Resource.Id.list_view);
 			// Dispatches on the adapter's item id, not the position, so rows can be added or

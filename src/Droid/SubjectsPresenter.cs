@@ -155,9 +155,9 @@ namespace Dalvinia.Droid
                 // use the fresh subject list.
                 mQualification = result.Result;
                 mRecyclerView.Visibility = ViewStates.Visible;
-                // With no subjects the list stays visible, but no adapter is set, so an adapter
-                // from an earlier load keeps showing.
-                if(mQualification.Subjects != null && mQualification.Subjects.Count > 0)
+                // With no subjects the new adapter is empty, so no subject from an earlier load
+                // keeps showing.
+                if(mQualification.Subjects != null)
                 {
                     PopulateView();
                 }

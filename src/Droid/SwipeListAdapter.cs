@@ -82,7 +82,8 @@ namespace Dalvinia.Droid
 
 			public override Java.Lang.Object InstantiateItem(ViewGroup container, int position)
 			{
-				container.AddView(mViews[position]);
+				// The views were added to the pager when the holder was made.
+				if (mViews[position].Parent == null) container.AddView(mViews[position]);
 				return mViews[position];
 			}
 

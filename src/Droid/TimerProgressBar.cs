@@ -15,6 +15,7 @@ namespace Dalvinia.Droid
     {
         private Handler mHandler = new Handler();
 		private volatile bool mStopped;
+		private volatile int mRun;
 
 		public TimeOutDelegate TimeOutDelegate { get; set; }
 		public ProgressDelegate ProgressDelegate { get; set; }
@@ -45,6 +46,8 @@ namespace Dalvinia.Droid
 			TimeOutDelegate = timeoutDelegate;
 			Progress = progress;
 			mStopped = false;
+			// A thread from an earlier start ends at its next tick, even if it never saw mStopped.
+			int run = ++mRun;
 
 			new Java.Lang.Thread(() =>
 			{
@@ -52,7 +55,7 @@ namespace Dalvinia.Droid
 				// changes, not on every 25 ms tick.
 				int prevSecsLeft = Progress / 1000;
 				DateTime prevTimeStamp = DateTime.Now;
-                while (!mStopped)
+                while (!mStopped && run == mRun)
 				{
 					DateTime curTimeStamp = DateTime.Now;
 					// Real elapsed time is subtracted rather than a fixed 25, so late wakeups
