@@ -83,15 +83,21 @@ namespace Dalvinia.Droid
 
 			try
 			{
-				var imageStream = new FileStream(fileName, FileMode.Create);
-				// PNG is lossless, so the quality value 80 has no effect on the output.
-				bitmap.Compress(Bitmap.CompressFormat.Png, 80, imageStream);
-				imageStream.Close();
+				using (var imageStream = new FileStream(fileName, FileMode.Create))
+				{
+					// PNG is lossless, so the quality value 80 has no effect on the output.
+					bitmap.Compress(Bitmap.CompressFormat.Png, 80, imageStream);
+					imageStream.Close();
+				}
 				return true;
 			}
 			catch (Java.IO.IOException e)
 			{
 				e.PrintStackTrace();
+			}
+			catch (Exception e) when (e is System.IO.IOException || e is UnauthorizedAccessException)
+			{
+				Debugger.E("Store failed. ", e);
 			}
 
 			return false;

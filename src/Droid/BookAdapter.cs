@@ -148,13 +148,18 @@ namespace Dalvinia.Droid
 
             var product = mProducts[position];
             var imgPath = product.GetProductCoverImage();
-            // With no cover path Picasso is not called, so a recycled view may keep the previous
-            // thumbnail.
+            // With no cover path nothing is loaded, and a recycled view drops the previous
+            // thumbnail and any load still on its way to it.
             if (!String.IsNullOrEmpty(imgPath))
             {
                 // The cover is loaded from a local file, reduced to the cell size but never
                 // enlarged.
                 Picasso.With(mContext).Load(new Java.IO.File(imgPath)).Resize(mIconWidth, mIconHeight).OnlyScaleDown().Into(holder.ThumbView);
+            }
+            else
+            {
+                Picasso.With(mContext).CancelRequest(holder.ThumbView);
+                holder.ThumbView.SetImageDrawable(null);
             }
 
             holder.TitleView.Text = product.Title;

@@ -45,6 +45,7 @@ namespace Dalvinia.Droid
                 // MediaPlayer.Create returns null when the resource cannot be played; the
                 // resulting exception is caught and logged, not rethrown.
                 var player = MediaPlayer.Create(context, res);
+                player.Completion += delegate { player.Release(); };
                 player.Start();
             }
             catch(Exception ex)

@@ -34,5 +34,11 @@ namespace Dalvinia.Droid
       // touches.
       return this.Enabled && base.OnInterceptTouchEvent(ev);
     }
+
+    public override bool OnTouchEvent(MotionEvent e)
+    {
+      // Nor does it page on touches its children leave to it.
+      return this.Enabled && base.OnTouchEvent(e);
+    }
   }
 }

@@ -56,6 +56,12 @@ namespace Dalvinia.Droid
       return mTitle;
     }
 
+    public override void OnResume()
+    {
+      base.OnResume();
+      if (mWebView != null) mWebView.OnResume();
+    }
+
     public override void OnPause()
     {
       base.OnPause();

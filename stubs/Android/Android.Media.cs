@@ -10,7 +10,16 @@ namespace Android.Media
 
 		public static MediaPlayer Create(Context context, int resid) { return new MediaPlayer { mResId = resid }; }
 
-		public void Start() { Android.App.Host.Feedback.Add("sound " + Android.App.Host.Resources.Table.NameOf(mResId)); }
+		public event EventHandler Completion;
+
+		/// <summary>Plays at once; the completion follows on the main looper, as the end of the sound does on Android.</summary>
+		public void Start()
+		{
+			Android.App.Host.Feedback.Add("sound " + Android.App.Host.Resources.Table.NameOf(mResId));
+			new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() => Completion?.Invoke(this, EventArgs.Empty));
+		}
+
+		public void Release() { }
 	}
 
 	public partial class ExifInterface : Java.Lang.Object

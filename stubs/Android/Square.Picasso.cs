@@ -23,6 +23,9 @@ namespace Square.Picasso
 		public static Picasso With(Context context) { return sSingleton; }
 
 		public RequestCreator Load(Java.IO.File file) { return new RequestCreator(file); }
+
+		/// <summary>Loads here finish within Into, so no request is left to cancel.</summary>
+		public void CancelRequest(ImageView view) { }
 	}
 
 	public partial class RequestCreator : Java.Lang.Object
