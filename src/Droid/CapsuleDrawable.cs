@@ -60,7 +60,7 @@ namespace Dalvinia.Droid
 
 		public override int Opacity
 		{
-			get { return mPaint.Alpha; }
+			get { return (int)Format.Translucent; }
 		}
 	}
 }

@@ -70,7 +70,8 @@ namespace Dalvinia.Droid
                 // Returning from the location settings screen started by LaunchLocationSettings.
                 case ( Consts.LOCATION_SETTINGS ):
                 {
-                    if( resultCode == Result.Ok )
+                    // The settings screen returns a cancelled result, so the service itself is checked.
+                    if( IsLocationServiceEnabled() )
                         RequestLocationUpdates( 0 );
                     break;
                 }

@@ -179,6 +179,7 @@ namespace Dalvinia.Droid
 		protected override void OnDestroy()
 		{
 			mMainPresenter.Destroy();
+			DalviniaEnvironmentService.SharedService.DidUpdateEnvironment = null;
 			base.OnDestroy();
 		}
 

@@ -150,7 +150,7 @@ namespace Dalvinia.Droid
 				}
 				else if (position <= 0f)
 				{
-					view.Alpha = 1f - position;
+					view.Alpha = 1f + position;
 					view.TranslationX = pageWidth * -position;
 					float scaleFactor = MIN_SCALE + (1f - MIN_SCALE) * (1f - Math.Abs(position));
 					view.ScaleX = scaleFactor;
