@@ -82,7 +82,8 @@ namespace Dalvinia.Droid
 
 			public override Java.Lang.Object InstantiateItem(ViewGroup container, int position)
 			{
-				container.AddView(mViews[position]);
+				// The views were added to the pager when the holder was made.
+				if (mViews[position].Parent == null) container.AddView(mViews[position]);
 				return mViews[position];
 			}
 
@@ -149,7 +150,7 @@ namespace Dalvinia.Droid
 				}
 				else if (position <= 0f)
 				{
-					view.Alpha = 1f - position;
+					view.Alpha = 1f + position;
 					view.TranslationX = pageWidth * -position;
 					float scaleFactor = MIN_SCALE + (1f - MIN_SCALE) * (1f - Math.Abs(position));
 					view.ScaleX = scaleFactor;
