@@ -40,6 +40,8 @@ namespace Dalvinia.Service
     {
         List<ServiceRequest> _requestPool;
 		object _poolLocker = new object();
+		// Whether a request taken from the pool is still out; the next one waits for it.
+		bool _sending;
 
 		public RequestPool()
         {
@@ -73,14 +75,29 @@ namespace Dalvinia.Service
         }
 
 		/// <summary>
-		/// Does not call Next, so sending stops here until Queue is called or a new pool starts.
+		/// Puts the request back at the front, ahead of those queued behind it. Does not call Next, so
+		/// sending stops here until Queue is called or a new pool starts.
 		/// </summary>
 		void Requeue(ServiceRequest request)
 		{
 			lock (_poolLocker)
 			{
-				_requestPool.Add(request);
+				_requestPool.Insert(0, request);
+				_sending = false;
 			}
+		}
+
+		/// <summary>
+		/// Lets the next request out once this one is done.
+		/// </summary>
+		void Sent()
+		{
+			lock (_poolLocker)
+			{
+				_sending = false;
+			}
+
+			Next();
 		}
 
         ServiceRequest Dequeue()
@@ -89,12 +106,13 @@ namespace Dalvinia.Service
             {
 				lock (_poolLocker)
 				{
-					// Taken from the front, so requests go out in the order they were queued; null
-					// means the pool is empty.
-					if (_requestPool.Count > 0)
+					// Taken from the front, one at a time, so requests go out in the order they were
+					// queued; null means the pool is empty or a request is still out.
+					if (!_sending && _requestPool.Count > 0)
 					{
 						var request = _requestPool[0];
 						_requestPool.RemoveAt(0);
+						_sending = true;
 						return request;
 					}
 					else
@@ -150,13 +168,13 @@ namespace Dalvinia.Service
 							else
 							{
 								Log.WriteLine(Log.Layer.SAL, "RequestPool: Request went through, but failed with error: {0}", response.Error);
-								Next();
+								Sent();
 							}
 						}
 						else
 						{
 							Log.WriteLine(Log.Layer.SAL, "RequestPool: Request Succeeded!");
-							Next();
+							Sent();
 						}
 					}
 					catch (TaskCanceledException)

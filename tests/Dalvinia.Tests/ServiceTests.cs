@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -78,6 +79,13 @@ namespace Dalvinia.Tests
 		static bool IsLearnedOnServer(Product pack, Category topic)
 		{
 			return DalviniaService.GetLearntCategories(pack.Id).Result.Any(l => l.CategoryId == topic.Id);
+		}
+
+		/// <summary>How many requests wait in the service's pool (one out is not counted).</summary>
+		static int Pooled()
+		{
+			object pool = typeof(DalviniaService).GetField("_requestPool", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			return ((IList)typeof(RequestPool).GetField("_requestPool", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pool)).Count;
 		}
 
 		static void Eventually(Func<bool> condition)
@@ -263,6 +271,25 @@ namespace Dalvinia.Tests
 			// The next queued request sends the pool from its front.
 			await Dalvinia.MarkCategoryAsLearned(topics[1]);
 			Eventually(() => IsLearnedOnServer(pack, topics[0]) && IsLearnedOnServer(pack, topics[1]));
+		}
+
+		[Fact]
+		public async Task RequestsThatFailedReachTheServerInTheirQueuedOrder()
+		{
+			Product pack = await DrivingPack();
+			Category[] topics = pack.Categories.Take<Category>(2).ToArray();
+
+			await _fixture.Server.StopAsync();
+			await Dalvinia.MarkCategoryAsLearned(topics[0]);
+			Eventually(() => Pooled() == 1);
+			// Sending the pool again, the learned mark fails once more with the unlearned one behind it.
+			await Dalvinia.MarkCategoryAsUnlearned(topics[0]);
+			Eventually(() => Pooled() == 2);
+			_fixture.Server = ServerFixture.Start(_fixture.Url);
+
+			await Dalvinia.MarkCategoryAsLearned(topics[1]);
+			Eventually(() => Pooled() == 0 && IsLearnedOnServer(pack, topics[1]));
+			Assert.False(IsLearnedOnServer(pack, topics[0]));
 		}
 	}
 }
