@@ -391,8 +391,9 @@ namespace Dalvinia.Service
             Log.WriteLine(Log.Layer.SAL, "API: {0} - {1}", method, apiCall);
 
             // A new client and handler are built for every call, so default headers such as the
-            // token and ETag never carry over between requests.
-            HttpClient httpClient = new HttpClient(new HttpClientHandler
+            // token and ETag never carry over between requests. They and the request are disposed
+            // when the call returns, closing the call's connection; the response once it is read.
+            using HttpClient httpClient = new HttpClient(new HttpClientHandler
             {
                 AutomaticDecompression = DecompressionMethods.GZip
             });
@@ -418,7 +419,7 @@ namespace Dalvinia.Service
                 }
             }
 
-            HttpRequestMessage request = new HttpRequestMessage(method, apiCall);
+            using HttpRequestMessage request = new HttpRequestMessage(method, apiCall);
             if (body != null)
             {
                 string json = null;
@@ -469,6 +470,7 @@ namespace Dalvinia.Service
                         response.Etag = requestTask.Result.Headers.ETag.Tag;
                     }
                 }
+                requestTask.Result.Dispose();
             }
             catch (AggregateException e)
             {

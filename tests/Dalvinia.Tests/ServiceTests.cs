@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Net.NetworkInformation;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -105,6 +106,19 @@ namespace Dalvinia.Tests
 
 			var stored = await Dalvinia.GetLocalQualifications();
 			Assert.Equal(new[] { "Driving Theory", "GCSE" }, stored.Result.Select(q => q.Name).OrderBy(n => n));
+		}
+
+		[Fact]
+		public void ServiceCallsLeaveNoConnectionOpen()
+		{
+			int port = new Uri(_fixture.Url).Port;
+			Func<int> open = () => IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections().Count(c => c.State == TcpState.Established && c.RemoteEndPoint.Port == port);
+			int before = open();
+
+			for (int i = 0; i < 5; i++)
+				Assert.True(DalviniaService.GetModels<Qualification>().Success);
+
+			Assert.True(open() <= before);
 		}
 
 		[Fact]
