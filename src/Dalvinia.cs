@@ -64,6 +64,7 @@ namespace Dalvinia
         /// this per product, question or subject, so a second request for the same item joins the
         /// running task instead of starting another.
         /// </summary>
+        static TaskCoalescer<IResult<User>> _currentUserTaskCoalescer = new TaskCoalescer<IResult<User>>();
         static TaskCoalescer _pushNotificationUpdateTaskCoalescer = new TaskCoalescer();
         static TaskCoalescer<IResult<IReadOnlyList<Qualification>>> _qualificationsTaskCoalescer = new TaskCoalescer<IResult<IReadOnlyList<Qualification>>>();
         static TaskCoalescer<ServiceResponse<List<Qualification>>> _remoteQualificationsTaskCoalescer = new TaskCoalescer<ServiceResponse<List<Qualification>>>();
@@ -380,13 +381,13 @@ namespace Dalvinia
         /// </summary>
         public static Task<IResult<User>> GetCurrentUser()
         {
-            return Task.Run(async () =>
+            return _currentUserTaskCoalescer.Run(() =>
             {
                 try
                 {
                     // The lookup runs inside the lock so two callers cannot both pick a stored
-                    // user. Registration is awaited outside the lock because an await is not
-                    // allowed inside a lock block.
+                    // user. Registration is waited for outside the lock; callers arriving
+                    // meanwhile share this task, so only one anonymous user is registered.
                     lock (_dalvinia)
                     {
                         if (CurrentUser != null)
@@ -408,7 +409,7 @@ namespace Dalvinia
                         }
                     }
 
-                    return await Register(new User { IsAnonymous = true, Country = CurrentCountry });
+                    return Register(new User { IsAnonymous = true, Country = CurrentCountry }).Result;
                 }
                 catch (Exception e)
                 {

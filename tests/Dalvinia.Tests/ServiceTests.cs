@@ -109,6 +109,18 @@ namespace Dalvinia.Tests
 		}
 
 		[Fact]
+		public async Task TwoCallsWithNoUserYetRegisterOneAnonymousUser()
+		{
+			// No current user and none stored, as at the first start.
+			typeof(Dalvinia).GetMethod("ClearCurrentUser", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+
+			var users = await Task.WhenAll(Dalvinia.GetCurrentUser(), Dalvinia.GetCurrentUser());
+
+			Assert.Same(users[0].Result, users[1].Result);
+			Assert.Same(users[0].Result, Dalvinia.CurrentUser);
+		}
+
+		[Fact]
 		public void ServiceCallsLeaveNoConnectionOpen()
 		{
 			int port = new Uri(_fixture.Url).Port;
