@@ -926,6 +926,14 @@ namespace Dalvinia
 
                                             if (previousQuizzesResult.Success && previousQuizzesResult.Result != null)
                                             {
+                                                // The server lists all of the user's quizzes on the pack, so the rating
+                                                // is counted afresh, not added to what an earlier download counted.
+                                                if (product.Rating != null)
+                                                {
+                                                    product.Rating.OverallRating = 0;
+                                                    product.Rating.TotalQuizzes = 0;
+                                                }
+
                                                 foreach (PreviousQuiz previousQuiz in previousQuizzesResult.Result)
                                                 {
                                                     if (previousQuiz.Quiz != null)

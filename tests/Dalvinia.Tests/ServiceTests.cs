@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -206,6 +207,36 @@ namespace Dalvinia.Tests
 
 			await Dalvinia.MarkCategoryAsUnlearned(topic);
 			Eventually(() => !IsLearnedOnServer(pack, topic));
+		}
+
+		[Fact]
+		public async Task APackDownloadedAgainCountsTheSignedInUsersQuizzesOnce()
+		{
+			await Dalvinia.GetCurrentUser();
+			var user = new User { Email = Guid.NewGuid().ToString("N") + "@example.com", Password = "secret", PasswordConfirmation = "secret" };
+			Assert.True((await Dalvinia.Register(user)).Success);
+			Product pack = (await Qualification("Driving Theory")).Products.Single<Product>();
+			DalviniaService.CreateQuizWithQuestions(pack.Id, "Mock test", new Dictionary<Question, Answer>(), 0);
+			Eventually(() => DalviniaService.GetPreviousQuizzes(pack.Id).Result.Count > 0);
+			int synced = 0;
+			Dalvinia.SubjectRatingChanged = subject => synced++;
+			try
+			{
+				for (int i = 1; i <= 2; i++)
+				{
+					await Dalvinia.DeleteProduct(pack);
+					Assert.True((await Dalvinia.DownloadProduct(null, pack)).Success);
+					Eventually(() => synced == i);
+					Eventually(() => synced == i);
+				}
+			}
+			finally
+			{
+				Dalvinia.SubjectRatingChanged = null;
+			}
+
+			Assert.Equal(DalviniaService.GetPreviousQuizzes(pack.Id).Result.Count, pack.Rating.TotalQuizzes);
+			await Dalvinia.Logout();
 		}
 
 		[Fact]
