@@ -1248,16 +1248,22 @@ namespace Dalvinia
         }
 
         /// <summary>
-        /// Keeps the device awake while the action runs. If the action throws, AllowDeviceToSleep
-        /// is skipped and the counter stays raised.
+        /// Keeps the device awake while the action runs. If the action throws, the device is still
+        /// allowed to sleep again and the exception goes on to the caller.
         /// </summary>
         internal static void Relentlessly(Action action)
         {
             if (action != null)
             {
                 DeviceShouldNotSleep();
-                action();
-                AllowDeviceToSleep();
+                try
+                {
+                    action();
+                }
+                finally
+                {
+                    AllowDeviceToSleep();
+                }
             }
         }
 
@@ -1271,8 +1277,14 @@ namespace Dalvinia
             if (action != null)
             {
                 DeviceShouldNotSleep();
-                result = action();
-                AllowDeviceToSleep();
+                try
+                {
+                    result = action();
+                }
+                finally
+                {
+                    AllowDeviceToSleep();
+                }
             }
 
             return result;
