@@ -728,7 +728,7 @@ namespace Dalvinia
                 {
                     if (qualification.Fetched)
                     {
-                        if (RemoveEmptySubjects(qualification) || MarkUserProductsAsSelected(qualification))
+                        if (RemoveEmptySubjects(qualification) | MarkUserProductsAsSelected(qualification))
                         {
                             ManagedObjectContext.DefaultContext.Save();
                         }
