@@ -64,6 +64,7 @@ namespace Dalvinia
         /// this per product, question or subject, so a second request for the same item joins the
         /// running task instead of starting another.
         /// </summary>
+        static TaskCoalescer<IResult<User>> _currentUserTaskCoalescer = new TaskCoalescer<IResult<User>>();
         static TaskCoalescer _pushNotificationUpdateTaskCoalescer = new TaskCoalescer();
         static TaskCoalescer<IResult<IReadOnlyList<Qualification>>> _qualificationsTaskCoalescer = new TaskCoalescer<IResult<IReadOnlyList<Qualification>>>();
         static TaskCoalescer<ServiceResponse<List<Qualification>>> _remoteQualificationsTaskCoalescer = new TaskCoalescer<ServiceResponse<List<Qualification>>>();
@@ -380,13 +381,13 @@ namespace Dalvinia
         /// </summary>
         public static Task<IResult<User>> GetCurrentUser()
         {
-            return Task.Run(async () =>
+            return _currentUserTaskCoalescer.Run(() =>
             {
                 try
                 {
                     // The lookup runs inside the lock so two callers cannot both pick a stored
-                    // user. Registration is awaited outside the lock because an await is not
-                    // allowed inside a lock block.
+                    // user. Registration is waited for outside the lock; callers arriving
+                    // meanwhile share this task, so only one anonymous user is registered.
                     lock (_dalvinia)
                     {
                         if (CurrentUser != null)
@@ -408,7 +409,7 @@ namespace Dalvinia
                         }
                     }
 
-                    return await Register(new User { IsAnonymous = true, Country = CurrentCountry });
+                    return Register(new User { IsAnonymous = true, Country = CurrentCountry }).Result;
                 }
                 catch (Exception e)
                 {
@@ -727,7 +728,7 @@ namespace Dalvinia
                 {
                     if (qualification.Fetched)
                     {
-                        if (RemoveEmptySubjects(qualification) || MarkUserProductsAsSelected(qualification))
+                        if (RemoveEmptySubjects(qualification) | MarkUserProductsAsSelected(qualification))
                         {
                             ManagedObjectContext.DefaultContext.Save();
                         }
@@ -925,6 +926,14 @@ namespace Dalvinia
 
                                             if (previousQuizzesResult.Success && previousQuizzesResult.Result != null)
                                             {
+                                                // The server lists all of the user's quizzes on the pack, so the rating
+                                                // is counted afresh, not added to what an earlier download counted.
+                                                if (product.Rating != null)
+                                                {
+                                                    product.Rating.OverallRating = 0;
+                                                    product.Rating.TotalQuizzes = 0;
+                                                }
+
                                                 foreach (PreviousQuiz previousQuiz in previousQuizzesResult.Result)
                                                 {
                                                     if (previousQuiz.Quiz != null)
@@ -1239,16 +1248,22 @@ namespace Dalvinia
         }
 
         /// <summary>
-        /// Keeps the device awake while the action runs. If the action throws, AllowDeviceToSleep
-        /// is skipped and the counter stays raised.
+        /// Keeps the device awake while the action runs. If the action throws, the device is still
+        /// allowed to sleep again and the exception goes on to the caller.
         /// </summary>
         internal static void Relentlessly(Action action)
         {
             if (action != null)
             {
                 DeviceShouldNotSleep();
-                action();
-                AllowDeviceToSleep();
+                try
+                {
+                    action();
+                }
+                finally
+                {
+                    AllowDeviceToSleep();
+                }
             }
         }
 
@@ -1262,8 +1277,14 @@ namespace Dalvinia
             if (action != null)
             {
                 DeviceShouldNotSleep();
-                result = action();
-                AllowDeviceToSleep();
+                try
+                {
+                    result = action();
+                }
+                finally
+                {
+                    AllowDeviceToSleep();
+                }
             }
 
             return result;

@@ -1,7 +1,10 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Net.NetworkInformation;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -80,6 +83,13 @@ namespace Dalvinia.Tests
 			return DalviniaService.GetLearntCategories(pack.Id).Result.Any(l => l.CategoryId == topic.Id);
 		}
 
+		/// <summary>How many requests wait in the service's pool (one out is not counted).</summary>
+		static int Pooled()
+		{
+			object pool = typeof(DalviniaService).GetField("_requestPool", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			return ((IList)typeof(RequestPool).GetField("_requestPool", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pool)).Count;
+		}
+
 		static void Eventually(Func<bool> condition)
 		{
 			for (int i = 0; i < 100 && !condition(); i++)
@@ -97,6 +107,31 @@ namespace Dalvinia.Tests
 
 			var stored = await Dalvinia.GetLocalQualifications();
 			Assert.Equal(new[] { "Driving Theory", "GCSE" }, stored.Result.Select(q => q.Name).OrderBy(n => n));
+		}
+
+		[Fact]
+		public async Task TwoCallsWithNoUserYetRegisterOneAnonymousUser()
+		{
+			// No current user and none stored, as at the first start.
+			typeof(Dalvinia).GetMethod("ClearCurrentUser", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+
+			var users = await Task.WhenAll(Dalvinia.GetCurrentUser(), Dalvinia.GetCurrentUser());
+
+			Assert.Same(users[0].Result, users[1].Result);
+			Assert.Same(users[0].Result, Dalvinia.CurrentUser);
+		}
+
+		[Fact]
+		public void ServiceCallsLeaveNoConnectionOpen()
+		{
+			int port = new Uri(_fixture.Url).Port;
+			Func<int> open = () => IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections().Count(c => c.State == TcpState.Established && c.RemoteEndPoint.Port == port);
+			int before = open();
+
+			for (int i = 0; i < 5; i++)
+				Assert.True(DalviniaService.GetModels<Qualification>().Success);
+
+			Assert.True(open() <= before);
 		}
 
 		[Fact]
@@ -172,6 +207,36 @@ namespace Dalvinia.Tests
 
 			await Dalvinia.MarkCategoryAsUnlearned(topic);
 			Eventually(() => !IsLearnedOnServer(pack, topic));
+		}
+
+		[Fact]
+		public async Task APackDownloadedAgainCountsTheSignedInUsersQuizzesOnce()
+		{
+			await Dalvinia.GetCurrentUser();
+			var user = new User { Email = Guid.NewGuid().ToString("N") + "@example.com", Password = "secret", PasswordConfirmation = "secret" };
+			Assert.True((await Dalvinia.Register(user)).Success);
+			Product pack = (await Qualification("Driving Theory")).Products.Single<Product>();
+			DalviniaService.CreateQuizWithQuestions(pack.Id, "Mock test", new Dictionary<Question, Answer>(), 0);
+			Eventually(() => DalviniaService.GetPreviousQuizzes(pack.Id).Result.Count > 0);
+			int synced = 0;
+			Dalvinia.SubjectRatingChanged = subject => synced++;
+			try
+			{
+				for (int i = 1; i <= 2; i++)
+				{
+					await Dalvinia.DeleteProduct(pack);
+					Assert.True((await Dalvinia.DownloadProduct(null, pack)).Success);
+					Eventually(() => synced == i);
+					Eventually(() => synced == i);
+				}
+			}
+			finally
+			{
+				Dalvinia.SubjectRatingChanged = null;
+			}
+
+			Assert.Equal(DalviniaService.GetPreviousQuizzes(pack.Id).Result.Count, pack.Rating.TotalQuizzes);
+			await Dalvinia.Logout();
 		}
 
 		[Fact]
@@ -263,6 +328,25 @@ namespace Dalvinia.Tests
 			// The next queued request sends the pool from its front.
 			await Dalvinia.MarkCategoryAsLearned(topics[1]);
 			Eventually(() => IsLearnedOnServer(pack, topics[0]) && IsLearnedOnServer(pack, topics[1]));
+		}
+
+		[Fact]
+		public async Task RequestsThatFailedReachTheServerInTheirQueuedOrder()
+		{
+			Product pack = await DrivingPack();
+			Category[] topics = pack.Categories.Take<Category>(2).ToArray();
+
+			await _fixture.Server.StopAsync();
+			await Dalvinia.MarkCategoryAsLearned(topics[0]);
+			Eventually(() => Pooled() == 1);
+			// Sending the pool again, the learned mark fails once more with the unlearned one behind it.
+			await Dalvinia.MarkCategoryAsUnlearned(topics[0]);
+			Eventually(() => Pooled() == 2);
+			_fixture.Server = ServerFixture.Start(_fixture.Url);
+
+			await Dalvinia.MarkCategoryAsLearned(topics[1]);
+			Eventually(() => Pooled() == 0 && IsLearnedOnServer(pack, topics[1]));
+			Assert.False(IsLearnedOnServer(pack, topics[0]));
 		}
 	}
 }
