@@ -227,7 +227,6 @@ namespace Dalvinia.Tests
 					await Dalvinia.DeleteProduct(pack);
 					Assert.True((await Dalvinia.DownloadProduct(null, pack)).Success);
 					Eventually(() => synced == i);
-					Eventually(() => synced == i);
 				}
 			}
 			finally
